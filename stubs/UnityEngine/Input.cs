@@ -1,0 +1,120 @@
+// Stands in for the Unity engine: input set by the host, simulated time, the screen, the debug log.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	/// <summary>Axes and keys as the host sets them; a pressed key is "down" for one frame.</summary>
+	public static class Input
+	{
+		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		internal static readonly List<KeyCode> queued = new List<KeyCode>();
+		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+		public static Vector3 mousePosition;
+
+		internal static void BeginFrame() { down.UnionWith(queued); queued.Clear(); }
+		internal static void EndFrame() { down.Clear(); }
+		internal static void Reset() { axes.Clear(); queued.Clear(); down.Clear(); mousePosition = Vector3.zero; }
+
+		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
+		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+		public static bool GetKey(KeyCode key) { return down.Contains(key); }
+		public static bool GetKeyDown(string name) { return down.Contains(ToKey(name)); }
+		public static bool GetKey(string name) { return down.Contains(ToKey(name)); }
+		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+		public static bool anyKeyDown { get { return down.Count > 0; } }
+
+		/// <summary>Unity's key names: "space", "a".."z", "0".."9", "escape", "return", "up"...</summary>
+		static KeyCode ToKey(string name)
+		{
+			name = name.ToLowerInvariant();
+			if (name.Length == 1 && name[0] >= 'a' && name[0] <= 'z')
+				return KeyCode.A + (name[0] - 'a');
+			if (name.Length == 1 && name[0] >= '0' && name[0] <= '9')
+				return KeyCode.Alpha0 + (name[0] - '0');
+			switch (name)
+			{
+				case "space": return KeyCode.Space;
+				case "escape": return KeyCode.Escape;
+				case "return": return KeyCode.Return;
+				case "tab": return KeyCode.Tab;
+				case "backspace": return KeyCode.Backspace;
+				case "up": return KeyCode.UpArrow;
+				case "down": return KeyCode.DownArrow;
+				case "left": return KeyCode.LeftArrow;
+				case "right": return KeyCode.RightArrow;
+				default: throw new ArgumentException("Input Key named: " + name + " is unknown");
+			}
+		}
+	}
+
+	/// <summary>Simulated: 0.02 s a frame, the loop never sleeps.</summary>
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad { get { return time; } }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+
+		internal static void Advance()
+		{
+			frameCount++;
+			deltaTime = fixedDeltaTime = 0.02f;
+			time += deltaTime;
+			realtimeSinceStartup += 0.02f;
+		}
+		internal static void Reset()
+		{
+			time = deltaTime = realtimeSinceStartup = 0f;
+			fixedDeltaTime = 0.02f;
+			frameCount = 0;
+			timeScale = 1f;
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return 800; } }
+		public static int height { get { return 600; } }
+		public static bool showCursor = true;
+		public static bool fullScreen;
+	}
+
+	/// <summary>Writes through EngineHost.Log.</summary>
+	public static class Debug
+	{
+		public static void Log(object message) { EngineHost.Log?.Invoke(message?.ToString() ?? "Null"); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { EngineHost.Log?.Invoke("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message)
+		{
+			EngineHost.ErrorCount++;
+			EngineHost.Log?.Invoke("Error: " + message);
+		}
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception) { EngineHost.LogException(exception, null, "?"); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void Break() { }
+	}
+}
