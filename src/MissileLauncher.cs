@@ -3,7 +3,6 @@ using UnityEngine;
 using SBS.Core;
 using SBS.Math;
 
-using OT.Logic;
 
 public class MissileLauncher : MonoBehaviour
 {

@@ -449,7 +449,7 @@ public class PoliceAI : UnityEngine.MonoBehaviour {
             flag5 = true;
         else if (flag4 && !flag3)
             flag6 = true;
-        if ((this.policeType == PoliceManager.PoliceType.BASE || this.policeType == PoliceManager.PoliceType.BASE2) && (!flag5 && !flag6)) {
+        if ((this.policeType == PoliceManager.PoliceType.BASE1 || this.policeType == PoliceManager.PoliceType.BASE2) && (!flag5 && !flag6)) {
             if (this._lateralAttackTimer > 0.0f && totalTime1 - this.lastHitPlayerTimer < 2.0f)
                 this._lateralAttackTimer = -1f;
             // A lateral attack is kept only while this car is between 1 and 3 units ahead of the
@@ -518,7 +518,7 @@ public class PoliceAI : UnityEngine.MonoBehaviour {
                 this.aiBase.forceBrake = true;
             }
         }
-        if (this.policeType == PoliceManager.PoliceType.BASE || this.policeType == PoliceManager.PoliceType.BASE2) {
+        if (this.policeType == PoliceManager.PoliceType.BASE1 || this.policeType == PoliceManager.PoliceType.BASE2) {
             if (this._frontalAttackTimer > 0.0f && totalTime1 - this.lastHitPlayerTimer < 2.0f)
                 this._frontalAttackTimer = -1f;
             if (this._frontalAttackTimer > 0.0f && !flag5 && !flag6) {

@@ -78,9 +78,9 @@ public class PoliceManager : MonoBehaviour
         float alpha = 1f - playerRef.Speed * .001f;
         float trackPos = playerTrackData.TrackPosition-20f - alpha * 5f;
 
-        // While in Ready, cars are placed at fixed positions that step back by 15 each time, e.g.
+        // While in WaitStart, cars are placed at fixed positions that step back by 15 each time, e.g.
         // 50, 35, 20, 5; once this goes negative the spawn is skipped.
-        if (gameManager.GameState == OTR_GameManager.GameStates.Ready)
+        if (gameManager.GameState == OTR_GameManager.GameStates.WaitStart)
         {
             trackPos = spawnTrackPosOnInit;
 			spawnTrackPosOnInit = spawnTrackPosOnInit - 15;
@@ -306,7 +306,7 @@ public class PoliceManager : MonoBehaviour
 			spawnNow = false;
 		}
         
-        if (gameManager.GameState == OTR_GameManager.GameStates.Ready)
+        if (gameManager.GameState == OTR_GameManager.GameStates.WaitStart)
         {
             spawnNow = false;
         }
@@ -371,7 +371,7 @@ public class PoliceManager : MonoBehaviour
 			// the player to be retired.
 			if (time > police.spawnTime + carMinLifeTime && 
 			    police.distFromPlayer > 40 && //max distance from player to disappear
-			    gameManager.GameState != OTR_GameManager.GameStates.Ready )
+			    gameManager.GameState != OTR_GameManager.GameStates.WaitStart )
             {
                 DeactivatePolice(police);
             }

@@ -191,8 +191,8 @@ public class TrafficCar : MonoBehaviour
 	void Start ()
 	{
 		VehiclesManager.Instance.AddVehicle(gameObject);
-		VehiclesManager.Instance.SetWheels(gameObject,VehiclesManager.WheelsPosition.Left,new VehiclesManager.WheelsDesc(0,0,2));
-		VehiclesManager.Instance.SetWheels(gameObject,VehiclesManager.WheelsPosition.Right,new VehiclesManager.WheelsDesc(0,2,2));
+		VehiclesManager.Instance.SetWheels(gameObject,VehiclesManager.WheelsPosition.FRONT,new VehiclesManager.WheelsDesc(0,0,2));
+		VehiclesManager.Instance.SetWheels(gameObject,VehiclesManager.WheelsPosition.BACK,new VehiclesManager.WheelsDesc(0,2,2));
 		
 		gameObject.SendMessage("ResetPhysics");
 		gameObject.SendMessage("ResetWheels");
@@ -303,10 +303,10 @@ public class TrafficCar : MonoBehaviour
 		
 		// Front and rear are swapped for cars on the opposite-direction lanes, so "in front"
 		// always follows the car's own direction of travel.
-		var carInFront = aiBase.sensor.GetNearestNeighbour(direction >= 0.0f ? VehicleAISensor.Region.Front : VehicleAISensor.Region.Rear);
-		var carInRear = aiBase.sensor.GetNearestNeighbour(direction >= 0.0f ? VehicleAISensor.Region.Rear : VehicleAISensor.Region.Front);
-		var checkLeft = aiBase.sensor.GetNearestNeighbour(VehicleAISensor.Region.Left);
-		var checkRight = aiBase.sensor.GetNearestNeighbour(VehicleAISensor.Region.Right);
+		var carInFront = aiBase.sensor.GetNearestNeighbour(direction >= 0.0f ? VehicleAISensor.Region.FRONT : VehicleAISensor.Region.REAR);
+		var carInRear = aiBase.sensor.GetNearestNeighbour(direction >= 0.0f ? VehicleAISensor.Region.REAR : VehicleAISensor.Region.FRONT);
+		var checkLeft = aiBase.sensor.GetNearestNeighbour(VehicleAISensor.Region.LEFT);
+		var checkRight = aiBase.sensor.GetNearestNeighbour(VehicleAISensor.Region.RIGHT);
 		var carInFrontTraffic = carInFront == null ? null : carInFront.GetComponent<TrafficCar>();
 		var carInRearTraffic = carInRear == null ? null : carInRear.GetComponent<TrafficCar>();
 		var relativeVelInFront = 0.0f;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SBS.Health;
 
 /// <summary>
 /// A roadside trap that plays its animation when activated and wrecks vehicles inside its trigger
@@ -180,7 +179,7 @@ public class TrapBehaviour : MonoBehaviour {
 		}
 		
 		// When the camera leaves the trap state, the trap resets and disables its whole hierarchy.
-		if(_activated && GameCamera.Instance.State != (int)GameCamera.States.Trap){
+		if(_activated && GameCamera.Instance.State != (int)GameCamera.States.TrapCam){
 			_activated = false;
 			gameObject.SetActiveRecursively(false);
 			

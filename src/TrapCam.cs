@@ -99,7 +99,7 @@ public class TrapCam : MonoBehaviour
         gameObject.transform.LookAt(camTarget + (camTargetTo - camTarget) * t + (Vector3)noise, (Vector3)SBSVector3.up);
         // When the game is over, the camera stays in this state and does not return to state 0;
         // gameManager is null until OnLevelStarted has run.
-        if(t >= 1.0f && gameManager.GameOverType == OTR_GameManager.GAME_OVER_TYPE.GAME_OVER_TYPE_NONE)
+        if(t >= 1.0f && gameManager.GameOverType == OTR_GameManager.GameOverTypes.None)
         {
             FiniteStateMachine fsm = GameCamera.Instance.gameObject.GetComponent<FiniteStateMachine>();
             fsm.State = 0;

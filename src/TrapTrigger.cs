@@ -86,7 +86,7 @@ public class TrapTrigger : MonoBehaviour {
 			
 				// Entering the camera Trap state keeps TrapBehaviour alive; leaving it deactivates
 				// the trap.
-				fsm.State = (int)GameCamera.States.Trap;
+				fsm.State = (int)GameCamera.States.TrapCam;
 			}
 			// Deactivated so the trap fires at most once.
 			gameObject.active = false;

@@ -158,10 +158,11 @@ namespace UnityEngine
 	}
 
 	/// <summary>An oriented box: centre, unit axes, half extents.</summary>
-	internal struct Obb
+	internal sealed class Obb
 	{
 		public Vector3 c, e, a0, a1, a2;
 		public Bounds aabb;
+		public float radius;
 		public Obb(Vector3 c, Quaternion r, Vector3 halfExtents)
 		{
 			this.c = c;
@@ -169,8 +170,8 @@ namespace UnityEngine
 			a0 = r * Vector3.right;
 			a1 = r * Vector3.up;
 			a2 = r * Vector3.forward;
-			aabb = new Bounds();
 			aabb = Aabb();
+			radius = e.magnitude;
 		}
 		public Vector3 Ax(int i) { return i == 0 ? a0 : i == 1 ? a1 : a2; }
 		public Bounds Aabb()
@@ -230,11 +231,16 @@ namespace UnityEngine
 		}
 
 		/// <summary>Slab test; no hit when the ray starts inside.</summary>
-		public bool Ray(Vector3 o, Vector3 dir, out float t, out Vector3 normal)
+		public bool Ray(Vector3 o, Vector3 dir, float maxDistance, out float t, out Vector3 normal)
 		{
 			float tmin = float.MinValue, tmax = float.MaxValue;
 			normal = Vector3.zero;
 			t = 0;
+			// bounding sphere first
+			Vector3 oc = c - o;
+			float along = Mathf.Clamp(Vector3.Dot(oc, dir), 0f, maxDistance);
+			if ((oc - dir * along).sqrMagnitude > radius * radius)
+				return false;
 			for (int i = 0; i < 3; i++)
 			{
 				Vector3 ai = Ax(i);
@@ -333,7 +339,7 @@ namespace UnityEngine
 
 		static int listVersion = -1;
 		static Collider[] liveColliders;
-		static Rigidbody[] liveBodies;
+		static Rigidbody[] liveBodies, attached;
 
 		/// <summary>Enabled colliders and bodies of active scene objects, rebuilt when the scene changed.</summary>
 		static Collider[] Live()
@@ -350,6 +356,7 @@ namespace UnityEngine
 							bodies.Add(b);
 				liveColliders = cols.ToArray();
 				liveBodies = bodies.ToArray();
+				attached = Array.ConvertAll(liveColliders, c => c.attachedRigidbody);
 				listVersion = EngineHost.version;
 			}
 			return liveColliders;
@@ -380,7 +387,7 @@ namespace UnityEngine
 			{
 				if (c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0)
 					continue;
-				if (c.Box().Ray(origin, dir, out float t, out Vector3 n) && t <= best)
+				if (c.Box().Ray(origin, dir, best, out float t, out Vector3 n) && t <= best)
 				{
 					best = t;
 					hit = true;
@@ -433,16 +440,16 @@ namespace UnityEngine
 				b.transform.position = c - rot * com;
 			}
 
-			Collider[] cols = (Collider[])Live().Clone();
+			Collider[] cols = Live();
 			Obb[] boxes = Array.ConvertAll(cols, c => c.Box());
-			Array.Sort(boxes, cols, Comparer<Obb>.Create((x, y) => x.aabb.min.x.CompareTo(y.aabb.min.x)));
-			Rigidbody[] bodies = Array.ConvertAll(cols, c => c.attachedRigidbody);
+			Rigidbody[] bodies = attached;
 			Dictionary<long, Pair> contacts = new Dictionary<long, Pair>(), triggers = new Dictionary<long, Pair>();
+			// every pair with a body on at least one side (static pairs never interact)
 			for (int i = 0; i < cols.Length; i++)
-				for (int j = i + 1; j < cols.Length && boxes[j].aabb.min.x <= boxes[i].aabb.max.x; j++)
+				for (int j = 0; j < cols.Length && !(bodies[i] is null); j++)
 				{
 					Rigidbody bi = bodies[i], bj = bodies[j];
-					if (bi is null && bj is null || ReferenceEquals(bi, bj) || !boxes[i].aabb.Intersects(boxes[j].aabb))
+					if (!(bj is null) && j <= i || ReferenceEquals(bi, bj) || !boxes[i].aabb.Intersects(boxes[j].aabb))
 						continue;
 					bool trig = cols[i].isTrigger || cols[j].isTrigger;
 					if (!trig && !Dynamic(bi) && !Dynamic(bj))

@@ -79,6 +79,7 @@ namespace UnityEngine
 				parentTr?.children.Remove(this);
 				parentTr = value;
 				value?.children.Add(this);
+				EngineHost.version++;
 				dirty = false;
 				MarkDirty();
 				position = p;
@@ -93,6 +94,7 @@ namespace UnityEngine
 			parentTr?.children.Remove(this);
 			parentTr = p;
 			p?.children.Add(this);
+			EngineHost.version++;
 			dirty = false;
 			MarkDirty();
 		}
