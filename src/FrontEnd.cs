@@ -6,18 +6,11 @@ using UnityEngine;
 /// </summary>
 public class FrontEnd : MonoBehaviour
 {
-	void Awake()
-	{
-		DontDestroyOnLoad(gameObject);
-	}
-
 	/// <summary>
-	/// Sent by OTR_Interface.LoadLevel before a level loads: the front end may sit under the old level's
-	/// Root, so it goes back to the scene root before that level is unloaded.
+	/// Sent by OTR_Interface.LoadLevel before a level loads.
 	/// </summary>
 	void OnLoadNewLevel()
 	{
-		transform.parent = null;
 		DontDestroyOnLoad(gameObject);
 	}
 }

@@ -4,9 +4,10 @@ using DALTETEC.Racing;
 /// <summary>
 /// The player's car: VehiclePhysicsSimple driven by its VehicleInputs component (PlayerKeyboardInputs)
 /// while that is enabled, or by itself while SetAIEnabled(true): full throttle along the lane it is
-/// nearest to when the AI takes over. Full throttle gives maxDriveAcceleration * EngineTorqueCoeff
-/// m/s² plus nitroAcceleration * EngineNitroPower (nitro is not limited by grip); with the defaults the
-/// top speed is about 230 km/h at EngineTorqueCoeff 0.65 and 290 km/h with full nitro.
+/// nearest to when the AI takes over, moving to the other lane of that side past a car ahead. Full
+/// throttle gives maxDriveAcceleration * EngineTorqueCoeff m/s² plus nitroAcceleration *
+/// EngineNitroPower (nitro is not limited by grip); with the defaults the top speed is about 230 km/h at
+/// EngineTorqueCoeff 0.65 (170 at 0.35), 290 km/h with full nitro.
 /// Set up on the player's "veh_chassis_rb" object as for VehiclePhysicsSimple (Rigidbody mass about 1200,
 /// BoxCollider, WheelRay) plus VehicleInputs (PlayerKeyboardInputs) and VehicleTrackData. The wheel
 /// graphics are the OTR_WheelGraphics (index = wheel) under the same root whose parentVehicle is this
@@ -115,6 +116,10 @@ public class VehiclePhysics : VehiclePhysicsSimple
 		engine.Update(CurrentSpeed, throttle);
 	}
 
+	/// <summary>
+	/// Full throttle along the chosen lane; a car ahead in it sends this one to the other lane of its
+	/// side of the road when that is free, else it eases off behind it.
+	/// </summary>
 	protected void DriveAlongLane()
 	{
 		Throttle = 1.0f;
@@ -129,10 +134,45 @@ public class VehiclePhysics : VehiclePhysicsSimple
 			aiTrasversal = Mathf.Clamp(Mathf.Floor(trackData.Trasversal * 2.0f) * 0.5f + 0.25f, -0.75f, 0.75f);
 			aiLaneChosen = true;
 		}
+		float speed = Mathf.Max(0.0f, CurrentSpeed);
+		float range = 15.0f + 1.5f * speed;
+		float gap = LaneGap(aiTrasversal, 0.0f, range);
+		if (gap < range)
+		{
+			float otherLane = Mathf.Abs(aiTrasversal) < 0.5f ? aiTrasversal * 3.0f : aiTrasversal / 3.0f;
+			if (LaneGap(otherLane, -8.0f, range) >= range)
+				aiTrasversal = otherLane;
+			else if (gap < 8.0f + 0.5f * speed)
+				Throttle = gap < 8.0f + 0.25f * speed ? -1.0f : 0.0f;
+		}
 		Vector3 pos = Vector3.zero, tangent = Vector3.forward;
-		float lookAhead = 15.0f + 0.8f * Mathf.Max(0.0f, CurrentSpeed);
+		float lookAhead = 15.0f + 0.8f * speed;
 		manager.track.EvaluateAt(trackData.TrackBranch, trackData.TrackPosition + lookAhead, aiTrasversal, trackData.branchesMask, ref pos, ref tangent);
 		Steering = SteeringTowards(pos);
+	}
+
+	/// <summary>
+	/// Track distance to the nearest other active car in a lane between from and to metres ahead, or to
+	/// when there is none.
+	/// </summary>
+	protected float LaneGap(float lane, float from, float to)
+	{
+		float nearest = to;
+		if (null == VehiclesManager.Instance)
+			return nearest;
+		float here = trackData.TrackPosition;
+		foreach (GameObject other in VehiclesManager.Instance.Vehicles)
+		{
+			if (null == other || other == gameObject || !other.active)
+				continue;
+			VehicleTrackData data = other.GetComponent<VehicleTrackData>();
+			if (null == data || Mathf.Abs(data.Trasversal - lane) > 0.3f)
+				continue;
+			float gap = data.TrackPosition - here;
+			if (gap > from && gap < nearest)
+				nearest = gap;
+		}
+		return nearest;
 	}
 
 	protected override float DriveAcceleration(float speed)

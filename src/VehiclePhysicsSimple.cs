@@ -4,8 +4,8 @@ using DALTETEC.Racing;
 /// <summary>
 /// A car for traffic and police: a Rigidbody held at ride height by its WheelRay (a spring and damper
 /// at each wheel) and driven by Throttle (-1..1: below 0 it brakes, then reverses) and Steering (-1 left
-/// .. 1 right, front wheels). The tyres of each axle pull the car's sideways motion there to zero, and
-/// with the drive or brake force stay within maxGrip (times the axle's weight) at that axle; they push
+/// .. 1 right, front wheels). The tyres of each axle pull the car's sideways motion there to zero within
+/// maxGrip (times the axle's weight), and the drive or brake force gets what grip is left; they push
 /// at the height of the centre of mass, so the car neither rolls nor pitches from them.
 /// Set up on one GameObject: Rigidbody (mass about 1200; no drag needed), BoxCollider (the body; its
 /// bottom above the wheel points' ground clearance), WheelRay (see there), this component (traffic and
@@ -24,7 +24,7 @@ public class VehiclePhysicsSimple : MonoBehaviour, IVehiclePhysics
 	public float rollingResistance	= 0.3f;
 	public float maxReverseSpeed	= 10.0f;
 	public float maxSteerAngle		= 30.0f;
-	public float steerSpeedRef		= 8.0f;
+	public float steerOverGrip		= 1.5f;
 	public float springFrequency	= 1.8f;
 	public float springDamping		= 0.6f;
 	public float lateralResponse	= 0.5f;
@@ -75,18 +75,26 @@ public class VehiclePhysicsSimple : MonoBehaviour, IVehiclePhysics
 			VehiclesManager.Instance.AddVehicle(gameObject);
 	}
 
+	/// <summary>
+	/// Clears the controls and stops any spin. The body's velocity is left alone: the cars' Start sends
+	/// this on their first frame, after Spawn gave them their starting speed.
+	/// </summary>
 	public void ResetPhysics()
 	{
 		throttle = steering = 0.0f;
-		if (null == body)
-			return;
-		body.velocity = Vector3.zero;
-		body.angularVelocity = Vector3.zero;
+		if (body != null)
+			body.angularVelocity = Vector3.zero;
 	}
 
+	/// <summary>
+	/// Full steering lock (degrees): maxSteerAngle at low speed, at speed steerOverGrip times the angle
+	/// that turns the car as tightly as the front grip allows.
+	/// </summary>
 	protected float MaxSteerAngle(float speed)
 	{
-		return maxSteerAngle / (1.0f + Mathf.Abs(speed) / steerSpeedRef);
+		float v2 = Mathf.Max(0.01f, speed * speed);
+		float gripAngle = Mathf.Atan(WheelBase * Mathf.Max(0.1f, maxGripFront) * Gravity / v2) * Mathf.Rad2Deg;
+		return Mathf.Min(maxSteerAngle, steerOverGrip * gripAngle);
 	}
 
 	protected bool IsFront(int wheel)
@@ -252,12 +260,9 @@ public class VehiclePhysicsSimple : MonoBehaviour, IVehiclePhysics
 		float lateral = -lateralSpeed * effectiveMass * lateralResponse / dt;
 		float longitudinal = accel * mass * share;
 		float limit = grip * mass * Gravity * share;
-		float total = Mathf.Sqrt(lateral * lateral + longitudinal * longitudinal);
-		if (total > limit)
-		{
-			lateral *= limit / total;
-			longitudinal *= limit / total;
-		}
+		lateral = Mathf.Clamp(lateral, -limit, limit);
+		float longitudinalLimit = Mathf.Sqrt(limit * limit - lateral * lateral);
+		longitudinal = Mathf.Clamp(longitudinal, -longitudinalLimit, longitudinalLimit);
 		body.AddForceAtPosition(axleForward * longitudinal + axleRight * lateral, point);
 		return Mathf.Clamp01((Mathf.Abs(lateralSpeed) - 0.5f) / 5.0f);
 	}

@@ -4,7 +4,7 @@ using DALTETEC.Racing;
 /// <summary>
 /// While enabled, puts its car back on the road when it has stayed flipped, fallen below the ground or
 /// far off the road for restoreDelay seconds: on the nearest lane at the same track position, facing the
-/// way it was heading along the road, at rest. Needs VehicleTrackData and a Rigidbody on the object.
+/// way the road runs (a TrafficCar: the way its lane runs), at rest. Needs VehicleTrackData and a Rigidbody on the object.
 /// </summary>
 public class VehicleRestore : MonoBehaviour
 {
@@ -29,7 +29,7 @@ public class VehicleRestore : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		if (null == trackData || null == trackData.Token)
+		if (null == trackData || null == trackData.Token || null == RacingManager.Instance)
 			return;
 		bool trouble = transform.up.y < minUp || transform.position.y < fallenBelow || Mathf.Abs(trackData.Trasversal) > maxTrasversal;
 		float now = Time.time;
@@ -49,7 +49,8 @@ public class VehicleRestore : MonoBehaviour
 		float lane = Mathf.Clamp(Mathf.Floor(trackData.Trasversal * 2.0f) * 0.5f + 0.25f, -0.75f, 0.75f);
 		Vector3 pos = Vector3.zero, tangent = Vector3.forward;
 		RacingManager.Instance.track.EvaluateAt(trackData.TrackBranch, trackData.TrackPosition, lane, trackData.branchesMask, ref pos, ref tangent);
-		if (Vector3.Dot(transform.forward, tangent) < 0.0f)
+		TrafficCar traffic = GetComponent<TrafficCar>();
+		if (traffic != null && traffic.Direction < 0.0f)
 			tangent = -tangent;
 		Rigidbody body = rigidbody;
 		if (body != null)

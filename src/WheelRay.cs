@@ -7,9 +7,10 @@ using DALTETEC.Math;
 /// four local points where the wheels hang, in VehicleUtils.WheelPos order (0 front left, 1 front right,
 /// 2 rear left, 3 rear right), e.g. the bottom corners of the car's BoxCollider; suspensionLength = the
 /// spring's free length below each point (the car settles about 0.08 m lower). A wheel is on the ground
-/// when its ray meets a collider within suspensionLength. The car's own object is put on the
-/// "Ignore Raycast" layer during the casts, so its own collider is skipped. The physics casts once per
-/// physics step (Cast).
+/// when its ray meets a collider within suspensionLength (the ray starts rayLift above the point, so a
+/// wheel pushed into the ground still finds it: its distance is then negative). The car's own object is
+/// put on the "Ignore Raycast" layer during the casts, so its own collider is skipped. The physics casts
+/// once per physics step (Cast).
 /// </summary>
 public class WheelRay : MonoBehaviour
 {
@@ -22,6 +23,7 @@ public class WheelRay : MonoBehaviour
 	};
 	public float suspensionLength	= 0.6f;
 	public float rayExtra			= 1.0f;
+	public float rayLift			= 1.0f;
 
 	protected float[] distances;
 	protected Vector3[] groundPoints;
@@ -71,12 +73,12 @@ public class WheelRay : MonoBehaviour
 		{
 			Vector3 origin = transform.TransformPoint(positions[i]);
 			RaycastHit hit;
-			if (Physics.Raycast(origin, down, out hit, rayLength, ~(1 << ignoreLayer)))
+			if (Physics.Raycast(origin - down * rayLift, down, out hit, rayLength + rayLift, ~(1 << ignoreLayer)))
 			{
-				distances[i] = hit.distance;
+				distances[i] = hit.distance - rayLift;
 				groundPoints[i] = hit.point;
 				groundNormals[i] = hit.normal;
-				onGround[i] = hit.distance <= suspensionLength;
+				onGround[i] = distances[i] <= suspensionLength;
 			}
 			else
 			{

@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: legacy animation (clips with a length and events, states whose time advances).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,12 +19,11 @@ namespace UnityEngine
 		public float time, floatParameter;
 		public string functionName, stringParameter;
 		public int intParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimationClip : Object
 	{
-		public float length, frameRate = 30f;
+		public float length;
 		public WrapMode wrapMode;
 		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 		public void AddEvent(AnimationEvent evt) { events.Add(evt); events.Sort((a, b) => a.time.CompareTo(b.time)); }
@@ -34,7 +32,6 @@ namespace UnityEngine
 	[Serializable]
 	public sealed class AnimationState
 	{
-		internal Animation owner;
 		internal bool playing;
 		internal float pingPongDir = 1f;
 		public AnimationClip clip;
@@ -46,7 +43,7 @@ namespace UnityEngine
 		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
 	}
 
-	public sealed class Animation : Behaviour, IEnumerable, ITicking
+	public sealed class Animation : Behaviour, ITicking
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -54,16 +51,13 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
-		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			states.RemoveAll(s => s.name == newName);
-			states.Add(new AnimationState { owner = this, clip = clip, name = newName, wrapMode = clip.wrapMode });
+			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
 			if (this.clip == null)
 				this.clip = clip;
 		}
-		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
 
 		public bool isPlaying { get { return states.Exists(s => s.playing); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.playing; }

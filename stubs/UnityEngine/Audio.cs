@@ -22,21 +22,17 @@ namespace UnityEngine
 		public int samples, channels = 1, frequency = 44100;
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 		/// <summary>A silent clip: its length is lengthSamples / frequency.</summary>
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-		}
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return Create(name, lengthSamples, channels, frequency, true, stream);
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
 		}
 	}
 
 	public sealed class AudioSource : Behaviour, ITicking
 	{
 		public AudioClip clip;
-		public float pitch = 1f, minDistance = 1f, maxDistance = 500f, panLevel = 1f, dopplerLevel = 1f;
-		public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
+		public float pitch = 1f, minDistance = 1f, maxDistance = 500f;
+		public bool loop, mute, playOnAwake = true;
 		public AudioRolloffMode rolloffMode;
 		public AudioVelocityUpdateMode velocityUpdateMode;
 		float vol = 1f;
@@ -55,11 +51,7 @@ namespace UnityEngine
 			playing = true;
 			t = 0f;
 		}
-		public void Play(ulong delay) { Play(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { playing = false; t = 0f; }
-		public void Pause() { playing = false; }
 
 		internal override void EngineEnable() { if (playOnAwake) Play(); }
 		internal override void EngineDisable() { Stop(); }
@@ -77,11 +69,5 @@ namespace UnityEngine
 			else
 				Stop();
 		}
-	}
-
-	public sealed class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 }

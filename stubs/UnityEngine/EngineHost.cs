@@ -71,21 +71,13 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 			Time.Advance();
 			Input.BeginFrame();
-			Component[] snap = components.ToArray();
-			foreach (Component c in snap)
-				if (c is MonoBehaviour && !c.started && c.awoken && c.Live)
-				{
-					c.started = true;
-					Invoke(c, "Start");
-				}
-			RunAll(components.ToArray(), "FixedUpdate");
+			Phase(0);
+			Phase(1);
 			Physics.Step(Time.fixedDeltaTime);
-			RunAll(components.ToArray(), "Update");
+			Phase(2);
 			ResumeCoroutines(false);
-			foreach (Component c in components.ToArray())
-				if (c.Live)
-					(c as ITicking)?.Tick(Time.deltaTime);
-			RunAll(components.ToArray(), "LateUpdate");
+			Phase(-1);
+			Phase(3);
 			DoPendingDestroys();
 			if (pendingLoad != null)
 				DoLoad();
@@ -93,16 +85,51 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		static void RunAll(Component[] snap, string method)
+		static Component[] snapshot = new Component[256];
+		static readonly string[] phaseNames = { "Start", "FixedUpdate", "Update", "LateUpdate" };
+
+		/// <summary>One pass over the components alive at its start, in creation order: Start (0) for those not started,
+		/// FixedUpdate (1) / Update (2) / LateUpdate (3) for started ones, the engine's own ticks (-1).</summary>
+		static void Phase(int phase)
 		{
-			foreach (Component c in snap)
-				if (c is MonoBehaviour && c.started && c.Live)
-					Invoke(c, method);
+			int n = components.Count;
+			if (snapshot.Length < n)
+				snapshot = new Component[n * 2];
+			components.CopyTo(snapshot);
+			for (int i = 0; i < n; i++)
+			{
+				Component c = snapshot[i];
+				snapshot[i] = null;
+				if (!c.Live)
+					continue;
+				if (phase < 0)
+					(c as ITicking)?.Tick(Time.deltaTime);
+				else if (c is MonoBehaviour && c.awoken && c.started == (phase > 0))
+				{
+					c.started = true;
+					Handler h = (c.lifecycle ??= Lifecycle(c.GetType()))[phase];
+					if (h != null)
+						Call(c, h, null);
+				}
+			}
 		}
 
-		/// <summary>Drops the whole world so a new one can start (objects, scenes, time, input, prefs, random).</summary>
+		static readonly Dictionary<Type, Handler[]> lifecycles = new Dictionary<Type, Handler[]>();
+
+		/// <summary>A script type's Start, FixedUpdate, Update, LateUpdate (the ones taking no parameter), cached.</summary>
+		static Handler[] Lifecycle(Type type)
+		{
+			if (!lifecycles.TryGetValue(type, out Handler[] hs))
+				lifecycles[type] = hs = Array.ConvertAll(phaseNames, name => Array.Find(FindMethods(type, name), h => h.param == null));
+			return hs;
+		}
+
+		/// <summary>Drops the whole world so a new one can start: destroys every object (OnDestroy runs), forgets scenes, time, input, prefs, random seed.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject g in objects.ToArray())
+				if (g.transform.parent == null)
+					DestroyNow(g);
 			objects.Clear();
 			components.Clear();
 			coroutines.Clear();
@@ -227,70 +254,68 @@ namespace UnityEngine
 
 		// ---- messages (reflection, cached per type and name)
 
-		static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
+		/// <summary>A script method found by name, with its one parameter's type (null when it takes none).</summary>
+		internal sealed class Handler
+		{
+			public MethodInfo method;
+			public Type param;
+		}
+
+		static readonly Dictionary<(Type, string), Handler[]> methodCache = new Dictionary<(Type, string), Handler[]>();
 
 		/// <summary>The most derived declarations of that name (any access), below the engine's own classes.</summary>
-		internal static MethodInfo[] FindMethods(Type type, string name)
+		internal static Handler[] FindMethods(Type type, string name)
 		{
-			if (methodCache.TryGetValue((type, name), out MethodInfo[] found))
+			if (methodCache.TryGetValue((type, name), out Handler[] found))
 				return found;
-			found = Array.Empty<MethodInfo>();
-			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			found = Array.Empty<Handler>();
+			for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 			{
-				MethodInfo[] ms = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
-				if (ms.Length > 0)
-				{
-					found = ms;
+				found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
+					.Select(m => new Handler { method = m, param = m.GetParameters().FirstOrDefault()?.ParameterType }).ToArray();
+				if (found.Length > 0)
 					break;
-				}
 			}
-			methodCache[(type, name)] = found;
-			return found;
+			return methodCache[(type, name)] = found;
 		}
 
 		/// <summary>Calls a script's own lifecycle or physics callback (no parameter, or one with an argument); exceptions are logged.</summary>
 		internal static void Invoke(Component c, string name, object arg = null, bool hasArg = false)
 		{
-			foreach (MethodInfo m in FindMethods(c.GetType(), name))
-				if (m.GetParameters().Length == (hasArg ? 1 : 0))
+			foreach (Handler h in FindMethods(c.GetType(), name))
+				if ((h.param != null) == hasArg)
 				{
-					Call(c, m, arg);
+					Call(c, h, arg);
 					return;
 				}
 		}
 
-		static MethodInfo Pick(MethodInfo[] ms, object arg, bool hasArg)
+		/// <summary>With an argument, the overload that takes it; without, the one that takes none.</summary>
+		static Handler Pick(Handler[] hs, object arg, bool hasArg)
 		{
-			if (ms.Length == 1)
-				return ms[0];
-			foreach (MethodInfo m in ms)
-			{
-				ParameterInfo[] ps = m.GetParameters();
-				if (hasArg ? ps.Length == 1 && (arg == null || ps[0].ParameterType.IsInstanceOfType(arg)) : ps.Length == 0)
-					return m;
-			}
-			return ms[0];
+			foreach (Handler h in hs)
+				if (hasArg ? h.param != null && (arg == null || h.param.IsInstanceOfType(arg)) : h.param == null)
+					return h;
+			return hs[0];
 		}
 
-		static void Call(Component target, MethodInfo m, object arg)
+		static void Call(Component target, Handler h, object arg)
 		{
 			object[] args = null;
-			ParameterInfo[] ps = m.GetParameters();
-			if (ps.Length == 1)
+			if (h.param != null)
 			{
-				Type pt = ps[0].ParameterType;
-				if (arg == null && pt.IsValueType)
-					arg = Activator.CreateInstance(pt);
-				else if (arg != null && !pt.IsInstanceOfType(arg))
+				if (arg == null && h.param.IsValueType)
+					arg = Activator.CreateInstance(h.param);
+				else if (arg != null && !h.param.IsInstanceOfType(arg))
 				{
 					try
 					{
-						arg = Convert.ChangeType(arg, pt);
+						arg = Convert.ChangeType(arg, h.param);
 					}
 					catch (Exception)
 					{
-						Debug.LogError("Failed to call function " + m.Name + " of class " + target.GetType().Name + ": the argument is a " + arg.GetType().Name + ", not a " + pt.Name);
+						Debug.LogError("Failed to call function " + h.method.Name + " of class " + target.GetType().Name + ": the argument is a " + arg.GetType().Name + ", not a " + h.param.Name);
 						return;
 					}
 				}
@@ -298,13 +323,13 @@ namespace UnityEngine
 			}
 			try
 			{
-				object r = m.Invoke(target, args);
+				object r = h.method.Invoke(target, args);
 				if (r is IEnumerator e && target is MonoBehaviour mb)
 					mb.StartCoroutine(e);
 			}
 			catch (TargetInvocationException ex)
 			{
-				LogException(ex.InnerException ?? ex, target, m.Name);
+				LogException(ex.InnerException ?? ex, target, h.method.Name);
 			}
 		}
 
@@ -314,7 +339,7 @@ namespace UnityEngine
 			Debug.LogError(ex.GetType().Name + ": " + ex.Message + " (in " + context?.GetType().Name + "." + where + ")\n" + stack);
 		}
 
-		/// <summary>SendMessage / BroadcastMessage: every MonoBehaviour (disabled ones too) with a method of that name.</summary>
+		/// <summary>SendMessage / BroadcastMessage: every MonoBehaviour (disabled ones too) with a method of that name; a broadcast skips inactive objects.</summary>
 		internal static void Send(GameObject g, string name, object arg, bool hasArg, SendMessageOptions options, bool broadcast)
 		{
 			int receivers = 0;
@@ -325,17 +350,15 @@ namespace UnityEngine
 
 		static void SendTo(GameObject g, string name, object arg, bool hasArg, bool broadcast, ref int receivers)
 		{
-			if (broadcast && !g.activeSelf)
-				return;
 			foreach (Component c in g.comps.ToArray())
 			{
-				if (!(c is MonoBehaviour) || c.destroyed)
+				if (!(c is MonoBehaviour) || c.destroyed || broadcast && !g.activeSelf)
 					continue;
-				MethodInfo[] ms = FindMethods(c.GetType(), name);
-				if (ms.Length == 0)
+				Handler[] hs = FindMethods(c.GetType(), name);
+				if (hs.Length == 0)
 					continue;
 				receivers++;
-				Call(c, Pick(ms, arg, hasArg), arg);
+				Call(c, Pick(hs, arg, hasArg), arg);
 			}
 			if (broadcast)
 				foreach (Transform t in g.transform.children.ToArray())

@@ -31,14 +31,9 @@ namespace UnityEngine
 		internal static void Reset() { axes.Clear(); queued.Clear(); down.Clear(); mousePosition = Vector3.zero; }
 
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyDown(string name) { return down.Contains(ToKey(name)); }
-		public static bool GetKey(string name) { return down.Contains(ToKey(name)); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		/// <summary>Unity's key names: "space", "a".."z", "0".."9", "escape", "return", "up"...</summary>
 		static KeyCode ToKey(string name)
@@ -71,23 +66,19 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 
 		internal static void Advance()
 		{
 			frameCount++;
 			deltaTime = fixedDeltaTime = 0.02f;
-			time += deltaTime;
-			realtimeSinceStartup += 0.02f;
+			time = realtimeSinceStartup = (float)(frameCount * 0.02);
 		}
 		internal static void Reset()
 		{
 			time = deltaTime = realtimeSinceStartup = 0f;
 			fixedDeltaTime = 0.02f;
 			frameCount = 0;
-			timeScale = 1f;
 		}
 	}
 
@@ -96,25 +87,17 @@ namespace UnityEngine
 		public static int width { get { return 800; } }
 		public static int height { get { return 600; } }
 		public static bool showCursor = true;
-		public static bool fullScreen;
 	}
 
 	/// <summary>Writes through EngineHost.Log.</summary>
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Log?.Invoke(message?.ToString() ?? "Null"); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineHost.Log?.Invoke("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message)
 		{
 			EngineHost.ErrorCount++;
 			EngineHost.Log?.Invoke("Error: " + message);
 		}
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception) { EngineHost.LogException(exception, null, "?"); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 }

@@ -55,7 +55,6 @@ namespace UnityEngine
 			found.CopyTo(arr);
 			return arr;
 		}
-		public static Object FindObjectOfType(Type type) { Object[] a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
 	}
 
 	public sealed class GameObject : Object
@@ -87,7 +86,6 @@ namespace UnityEngine
 		public Transform transform { get { return tr; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return tagName; } set { tagName = value ?? "Untagged"; } }
-		public bool CompareTag(string t) { return tagName == t; }
 
 		/// <summary>Unity 3: the object's own flag; children keep theirs.</summary>
 		public bool active
@@ -120,9 +118,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
-			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (EngineHost.cloning == 0 && GetComponent(rc.type) == null)
-					AddComponent(rc.type);
 			EngineHost.pendingOwner = this;
 			Component c;
 			try
@@ -135,7 +130,6 @@ namespace UnityEngine
 			}
 			c.go = this;
 			comps.Add(c);
-			c.OnAdded();
 			if (EngineHost.cloning == 0 && !prefab)
 			{
 				EngineHost.version++;
@@ -154,30 +148,19 @@ namespace UnityEngine
 					return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in comps)
-				if (!c.destroyed && c.GetType().Name == type)
-					return c;
-			return null;
-		}
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); Collect(typeof(T), l, false, true); return l.ToArray(); }
-		public Component[] GetComponents(Type type) { List<Component> l = new List<Component>(); Collect(type, l, false, true); return l.ToArray(); }
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 		public Component GetComponentInChildren(Type type)
 		{
 			List<Component> l = new List<Component>();
-			Collect(type, l, true, false, true);
+			Collect(type, l, true, true);
 			return l.Count > 0 ? l[0] : null;
 		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); Collect(typeof(T), l, true, includeInactive); return l.ToArray(); }
-		public Component[] GetComponentsInChildren(Type type) { List<Component> l = new List<Component>(); Collect(type, l, true, false); return l.ToArray(); }
+		public T[] GetComponentsInChildren<T>() { List<T> l = new List<T>(); Collect(typeof(T), l, true); return l.ToArray(); }
 
 		/// <summary>Depth first: this object's components, then each child's in order.</summary>
-		internal bool Collect<T>(Type type, List<T> into, bool children, bool includeInactive, bool firstOnly = false)
+		internal bool Collect<T>(Type type, List<T> into, bool children, bool firstOnly = false)
 		{
-			if (activeSelf || includeInactive)
+			if (activeSelf)
 				foreach (Component c in comps)
 					if (!c.destroyed && type.IsInstanceOfType(c))
 					{
@@ -187,7 +170,7 @@ namespace UnityEngine
 					}
 			if (children)
 				foreach (Transform t in tr.children)
-					if (t.go.Collect(type, into, true, includeInactive, firstOnly) && firstOnly)
+					if (t.go.Collect(type, into, true, firstOnly) && firstOnly)
 						return true;
 			return false;
 		}
@@ -237,11 +220,6 @@ namespace UnityEngine
 					return g;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.objects.FindAll(g => !g.destroyed && g.activeSelf && g.tagName == tag).ToArray();
-		}
 
 		/// <summary>A unit-sized primitive: MeshFilter with a unit mesh, MeshRenderer, BoxCollider.</summary>
 		public static GameObject CreatePrimitive(PrimitiveType type)
@@ -260,6 +238,7 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal GameObject go;
 		[NonSerialized] internal bool awoken, started, enableNotified;
+		[NonSerialized] internal EngineHost.Handler[] lifecycle;
 
 		protected Component() { go = EngineHost.pendingOwner; }
 
@@ -267,11 +246,9 @@ namespace UnityEngine
 		public Transform transform { get { return go?.transform; } }
 		public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 
 		/// <summary>Whether the component counts as enabled (Behaviour, Collider, Renderer override it).</summary>
 		internal virtual bool IsEnabled { get { return true; } }
-		internal virtual void OnAdded() { }
 		internal virtual void EngineAwake() { }
 		internal virtual void EngineEnable() { }
 		internal virtual void EngineDisable() { }
@@ -280,14 +257,9 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
 
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
@@ -352,8 +324,6 @@ namespace UnityEngine
 			EngineHost.Advance(co);
 			return co;
 		}
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(go, this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction
@@ -394,13 +364,6 @@ namespace UnityEngine
 	public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type type;
-		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
 	}
 
 	public enum SendMessageOptions

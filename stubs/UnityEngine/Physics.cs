@@ -14,7 +14,7 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
+		public float mass = 1f, drag, angularDrag = 0.05f;
 		public bool useGravity = true, isKinematic;
 		[NonSerialized] internal Vector3 v, w, dv, dw;
 		Vector3 com, inertia;
@@ -77,15 +77,12 @@ namespace UnityEngine
 			float dt = Time.fixedDeltaTime;
 			dv += mode == ForceMode.Force ? force * (InvMass * dt) : mode == ForceMode.Acceleration ? force * dt : mode == ForceMode.Impulse ? force * InvMass : force;
 		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
 		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
 		public void AddTorque(Vector3 torque, ForceMode mode)
 		{
 			float dt = Time.fixedDeltaTime;
 			dw += mode == ForceMode.Force ? InvInertia(torque) * dt : mode == ForceMode.Acceleration ? torque * dt : mode == ForceMode.Impulse ? InvInertia(torque) : torque;
 		}
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.rotation * torque, mode); }
 		/// <summary>The force plus its torque about the centre of mass.</summary>
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
 		{
@@ -93,11 +90,6 @@ namespace UnityEngine
 			AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
 		}
 		public Vector3 GetPointVelocity(Vector3 worldPoint) { return v + Vector3.Cross(w, worldPoint - worldCenterOfMass); }
-		public void Sleep() { v = w = dv = dw = Vector3.zero; }
-		public void WakeUp() { }
-		public bool IsSleeping() { return false; }
-		public void MovePosition(Vector3 p) { position = p; }
-		public void MoveRotation(Quaternion r) { rotation = r; }
 	}
 
 	public class Collider : Component
@@ -136,11 +128,6 @@ namespace UnityEngine
 			}
 		}
 		public Bounds bounds { get { return Box().aabb; } }
-		public Vector3 ClosestPointOnBounds(Vector3 p)
-		{
-			Bounds b = bounds;
-			return Vector3.Min(Vector3.Max(p, b.min), b.max);
-		}
 		internal virtual Obb MakeBox() { return new Obb(transform.position, transform.rotation, Vector3.zero); }
 	}
 
@@ -310,7 +297,6 @@ namespace UnityEngine
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", "BranchWalls" };
 		public int value;
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, string.IsNullOrEmpty(layerName) ? null : layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 	}
@@ -318,7 +304,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
-		const float Restitution = 0.1f, Friction = 0.3f, Slop = 0.01f;
+		const float Restitution = 0.1f, Friction = 0.3f, Slop = 0.01f, MaxAngularVelocity = 7f;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static Dictionary<long, Pair> touching = new Dictionary<long, Pair>(), inTrigger = new Dictionary<long, Pair>();
 
@@ -365,14 +351,6 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Raycast(origin, direction, out RaycastHit hit, distance, layerMask);
-		}
-		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, out RaycastHit hit, distance, layerMask);
-		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
 		}
 		/// <summary>Nearest hit among enabled, non-trigger colliders of active objects whose layer is in the mask.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -429,8 +407,8 @@ namespace UnityEngine
 				b.v = (b.v + (b.useGravity ? gravity * dt : Vector3.zero) + b.dv) * (1f / (1f + b.drag * dt));
 				b.w = (b.w + b.dw) * (1f / (1f + b.angularDrag * dt));
 				b.dv = b.dw = Vector3.zero;
-				if (b.w.magnitude > b.maxAngularVelocity)
-					b.w = b.w.normalized * b.maxAngularVelocity;
+				if (b.w.magnitude > MaxAngularVelocity)
+					b.w = b.w.normalized * MaxAngularVelocity;
 				Vector3 com = b.centerOfMass, c = b.worldCenterOfMass + b.v * dt;
 				float ang = b.w.magnitude * dt;
 				Quaternion rot = b.transform.rotation;

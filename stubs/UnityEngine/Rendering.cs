@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, depth, nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float fieldOfView = 60f;
 		/// <summary>Unity 3's alias of fieldOfView.</summary>
 		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
@@ -65,7 +65,6 @@ namespace UnityEngine
 				return w;
 			}
 		}
-		public bool isVisible { get { return Live; } }
 	}
 
 	public class MeshRenderer : Renderer
@@ -83,7 +82,6 @@ namespace UnityEngine
 		public Vector3[] vertices = new Vector3[0], normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
-		public Color[] colors = new Color[0];
 		public Bounds bounds;
 
 		internal static Mesh UnitCube(string name)
@@ -95,13 +93,11 @@ namespace UnityEngine
 			m.RecalculateBounds();
 			return m;
 		}
-		public int vertexCount { get { return vertices.Length; } }
 		public void Clear()
 		{
 			vertices = normals = new Vector3[0];
 			uv = new Vector2[0];
 			triangles = new int[0];
-			colors = new Color[0];
 			bounds = new Bounds();
 		}
 		public void RecalculateBounds()
@@ -115,19 +111,6 @@ namespace UnityEngine
 			foreach (Vector3 v in vertices)
 				b.Encapsulate(v);
 			bounds = b;
-		}
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				Vector3 f = Vector3.Cross(vertices[triangles[i + 1]] - vertices[triangles[i]], vertices[triangles[i + 2]] - vertices[triangles[i]]);
-				for (int k = 0; k < 3; k++)
-					n[triangles[i + k]] += f;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			normals = n;
 		}
 	}
 
@@ -165,7 +148,6 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		T Get<T>(string key, T fallback) { return props.TryGetValue(key, out object v) && v is T t ? t : fallback; }
 		public Color GetColor(string propertyName) { return Get(propertyName, propertyName == "_TintColor" ? new Color(0.5f, 0.5f, 0.5f, 0.5f) : Color.white); }
@@ -176,8 +158,6 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture t) { props[propertyName] = t; }
 		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "@offset", Vector2.zero); }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { props[propertyName + "@offset"] = offset; }
-		public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "@scale", Vector2.one); }
-		public void SetTextureScale(string propertyName, Vector2 scale) { props[propertyName + "@scale"] = scale; }
 		/// <summary>True when this material holds a value of that name or its shader declares it.</summary>
 		public bool HasProperty(string propertyName) { return props.ContainsKey(propertyName) || shader != null && shader.properties.Contains(propertyName); }
 		public void CopyPropertiesFromMaterial(Material m)
@@ -202,25 +182,15 @@ namespace UnityEngine
 	}
 
 	/// <summary>Particles are not simulated: only the playing state is kept.</summary>
-	public class ParticleSystem : Component, ITicking
+	public class ParticleSystem : Component
 	{
-		public bool playOnAwake = true, loop = true;
-		public float duration = 5f;
+		public bool playOnAwake = true;
 		[NonSerialized] bool playing;
-		[NonSerialized] float time;
 
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public void Play() { playing = true; time = 0; }
+		public void Play() { playing = true; }
 		public void Stop() { playing = false; }
-		public void Clear() { }
-		internal override void EngineAwake() { if (playOnAwake) Play(); }
+		internal override void EngineEnable() { if (playOnAwake) Play(); }
 		internal override void EngineDisable() { playing = false; }
-		void ITicking.Tick(float dt)
-		{
-			time += dt;
-			if (playing && !loop && time >= duration)
-				playing = false;
-		}
 	}
 }

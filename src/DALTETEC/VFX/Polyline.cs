@@ -33,6 +33,7 @@ namespace DALTETEC.VFX
 		protected Mesh mesh;
 		protected float length = 0.0f;
 		protected float lastAddTime;
+		protected Vector3 lastAdded;
 
 		public Polyline(string name, int maxPoints, Point startPoint, Transform space)
 		{
@@ -41,6 +42,7 @@ namespace DALTETEC.VFX
 			mesh = new Mesh();
 			mesh.name = name;
 			points.Add(startPoint);
+			lastAdded = startPoint.point;
 			lastAddTime = Time.time;
 		}
 
@@ -69,22 +71,23 @@ namespace DALTETEC.VFX
 		}
 
 		/// <summary>
-		/// Adds a point; false (and nothing added) when it is closer than minDistBetweenPoints to the last
-		/// one or comes sooner than minTimeBetweenPoints after it. A point starting a strip always goes in.
+		/// Adds a point; false (and nothing added) when it is closer than minDistBetweenPoints to where the
+		/// last added point was put (Back may have been moved on since) or comes sooner than
+		/// minTimeBetweenPoints after it. A point starting a strip always goes in.
 		/// </summary>
 		public bool AddPoint(Point p)
 		{
 			float now = Time.time;
 			if (!p.isFirst)
 			{
-				float dist = Distance(Back, p);
-				if (dist < minDistBetweenPoints || now - lastAddTime < minTimeBetweenPoints)
+				if (((Vector3)p.point - lastAdded).magnitude < minDistBetweenPoints || now - lastAddTime < minTimeBetweenPoints)
 					return false;
-				length += dist;
+				length += Distance(Back, p);
 			}
 			points.Add(p);
 			if (points.Count > maxPoints)
 				points.RemoveAt(0);
+			lastAdded = p.point;
 			lastAddTime = now;
 			return true;
 		}
