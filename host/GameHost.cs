@@ -21,6 +21,11 @@ public static class GameHost
 	/// </summary>
 	public static void Start(string prefsFolder, string language, int? seed)
 	{
+		// A world before this one ends as a scene does (OnDestroy clears the scripts' singletons).
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+			if (go != null && go.transform.parent == null)
+				UnityEngine.Object.DestroyImmediate(go);
+		Localizations.Instance.listeners.Clear();
 		EngineHost.Reset();
 		EngineHost.PrefsFolder = prefsFolder;
 		if (language != null)
@@ -111,7 +116,7 @@ public static class GameHost
 			VehiclePhysics car = player.GetComponentInChildren<VehiclePhysics>();
 			OTR_SpecialWeaponTrigger weapon = player.GetComponentInChildren<OTR_SpecialWeaponTrigger>();
 			VehicleTrackData track = car.GetComponent<VehicleTrackData>();
-			sb.AppendFormat(" | energy {0:0} | weapon {1:0}% | track pos {2:0.0} across {3:0.00} | speed {4:0} km/h", health.Energy, weapon.GetRechargePercentage() * 100f, track.TrackPosition, track.Trasversal, car.Speed);
+			sb.AppendFormat(" | energy {0:0} | weapon {1:0}% | track pos {2:0.0} across {3:0.00} | speed {4:0} km/h", health.Energy, (int)(weapon.GetRechargePercentage() * 100f), track.TrackPosition, track.Trasversal, car.Speed);
 			sb.AppendFormat(" | police {0} | traffic {1}", Count<PoliceAI>(), Count<TrafficCar>());
 		}
 		if (TimeManager.Instance != null && TimeManager.Instance.MasterSource.IsPaused)

@@ -1,10 +1,10 @@
 using UnityEngine;
-using DALTETEC.Racing;
 
 /// <summary>
 /// While enabled, puts its car back on the road when it has stayed flipped, fallen below the ground or
 /// far off the road for restoreDelay seconds: on the nearest lane at the same track position, facing the
-/// way the road runs (a TrafficCar: the way its lane runs), at rest. Needs VehicleTrackData and a Rigidbody on the object.
+/// way the road runs (a TrafficCar: the way its lane runs), at rest. Needs VehicleTrackData and a
+/// Rigidbody on the object.
 /// </summary>
 public class VehicleRestore : MonoBehaviour
 {
