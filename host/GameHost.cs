@@ -101,7 +101,10 @@ public static class GameHost
 		}
 	}
 
-	/// <summary>One line of the game's state: page, level, game state, time left, score, energy, track position, cars.</summary>
+	/// <summary>
+	/// One line of the game's state: page, level, game state, time left, score, energy, weapon charge,
+	/// track position, across the road (half widths, + right), heading to the road (degrees, + right), speed, cars.
+	/// </summary>
 	public static string State()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -116,7 +119,9 @@ public static class GameHost
 			VehiclePhysics car = player.GetComponentInChildren<VehiclePhysics>();
 			OTR_SpecialWeaponTrigger weapon = player.GetComponentInChildren<OTR_SpecialWeaponTrigger>();
 			VehicleTrackData track = car.GetComponent<VehicleTrackData>();
-			sb.AppendFormat(" | energy {0:0} | weapon {1:0}% | track pos {2:0.0} across {3:0.00} | speed {4:0} km/h", health.Energy, (int)(weapon.GetRechargePercentage() * 100f), track.TrackPosition, track.Trasversal, car.Speed);
+			Vector3 forward = car.transform.forward, tangent = track.TokenTangent;
+			float heading = Mathf.Atan2(forward.x * tangent.z - forward.z * tangent.x, forward.x * tangent.x + forward.z * tangent.z) * Mathf.Rad2Deg;
+			sb.AppendFormat(" | energy {0:0} | weapon {1:0}% | track pos {2:0.0} across {3:0.00} heading {4:0} | speed {5:0} km/h", health.Energy, (int)(weapon.GetRechargePercentage() * 100f), track.TrackPosition, track.Trasversal, heading, car.Speed);
 			sb.AppendFormat(" | police {0} | traffic {1}", Count<PoliceAI>(), Count<TrafficCar>());
 		}
 		if (TimeManager.Instance != null && TimeManager.Instance.MasterSource.IsPaused)

@@ -17,7 +17,6 @@ public static class LevelBuilder
 
 	static Track track;
 	static Transform root;
-	static AudioClip[] explosions;
 
 	public static void BuildEmpty()
 	{
@@ -29,6 +28,8 @@ public static class LevelBuilder
 		Placeholders.pending = new List<GameObject>();
 		root = Placeholders.Obj("Root", null, Vector3.zero).transform;
 		root.gameObject.AddComponent<LevelRoot>();
+		// The ground is the road surface: its name starts with "Ground" and holds "Road", as the scripts'
+		// collision handler and spawn checks expect of driving surfaces.
 		GameObject ground = Placeholders.Obj("Ground_Road", root, new Vector3(150f, -5f, 1500f));
 		ground.AddComponent<BoxCollider>().size = new Vector3(4000f, 10f, 4000f);
 		BuildRoad();
@@ -159,6 +160,8 @@ public static class LevelBuilder
 		traffic.playerTrackData = playerTrack;
 		traffic.carPrefabs = Prefabs.Traffic;
 		traffic.carsCount = Prefabs.Traffic.Length;
+		traffic.trackPosRangeMin = -30f;
+		traffic.trackPosRangeMax = 200f;
 		PoliceManager police = go.AddComponent<PoliceManager>();
 		police.playerRef = player;
 		police.playerTrackData = playerTrack;
@@ -169,7 +172,11 @@ public static class LevelBuilder
 		helicopter.spawnInfos.Add(new HelicopterSpawnController.SpawnInfo { trackpos = 2000f, startVel = 40f, timeLenght = 20f });
 	}
 
-	/// <summary>The main camera with its states (follow, trap, crash, intro shots) and helpers.</summary>
+	/// <summary>
+	/// The main camera with its states (follow, trap, crash, intro shots) and helpers; OTR_CameraStates'
+	/// slideshow, idle and happy states (which nothing in the game registers) with its tour clips
+	/// camera_anim_1..20.
+	/// </summary>
 	static void BuildCamera(VehiclePhysics player)
 	{
 		GameObject cam = Placeholders.Obj("Main Camera", root, player.transform.position + new Vector3(0f, 3f, -8f));
@@ -195,6 +202,10 @@ public static class LevelBuilder
 		}
 		cam.AddComponent<CameraInterpolator>();
 		cam.AddComponent<CameraController>();
+		Animation tour = Placeholders.Anim(cam, "camera_anim_1", 8f);
+		for (int i = 2; i <= 20; i++)
+			tour.AddClip(tour.clip, "camera_anim_" + i);
+		cam.AddComponent<OTR_CameraStates>();
 	}
 
 	static void BuildSounds()
@@ -214,8 +225,7 @@ public static class LevelBuilder
 		sounds.ready = Placeholders.Clip("ready", 0.8f);
 		sounds.go = Placeholders.Clip("go", 0.8f);
 		sounds.energyLow = Placeholders.Clip("energy_low", 1f);
-		explosions = Placeholders.Clips("explosion", 3, 2f);
-		sounds.explosions = new List<AudioClip>(explosions);
+		sounds.explosions = new List<AudioClip>(Placeholders.Clips("explosion", 3, 2f));
 	}
 
 	/// <summary>"Helicopter": body "police_copter" with its propellers, two missile launchers and two muzzles.</summary>
@@ -247,7 +257,7 @@ public static class LevelBuilder
 
 	/// <summary>
 	/// The trap over the road at 1.45 km ("trap_go": TrapBehaviour, trigger box, child "trap" with the
-	/// "trap_activation" animation), its TrapTrigger 150 m before (wide, so a car knocked off the road by a script still meets it) with the four camera marks, a trap gate
+	/// "trap_activation" animation, whose event plays the dust emitters through AnimEvents), its TrapTrigger 150 m before (wide, so a car knocked off the road by a script still meets it) with the four camera marks, a trap gate
 	/// and a ramp.
 	/// </summary>
 	static void BuildTrap(bool final)
@@ -264,7 +274,12 @@ public static class LevelBuilder
 		sound.clip = Placeholders.Clip("trap_go", 3f);
 		sound.playOnAwake = false;
 		GameObject part = Placeholders.Box("trap", trap.transform, new Vector3(0f, 4f, 0f), new Vector3(18f, 1f, 4f), Prefabs.Glass);
-		Placeholders.Anim(part, "trap_activation", 3f);
+		AnimationEvent dust = new AnimationEvent();
+		dust.time = 1.5f;
+		dust.functionName = "PlayEmitter";
+		dust.stringParameter = "Dust";
+		Placeholders.Anim(part, "trap_activation", 3f).clip.AddEvent(dust);
+		part.AddComponent<AnimEvents>().emitters = new ParticleSystem[] { Placeholders.Particles("DustLeft", part.transform), Placeholders.Particles("DustRight", part.transform) };
 		GameObject trigger = Placeholders.Trigger("TrapTrigger", root, At(1300f, 0f, 2f), new Vector3(80f, 4f, 6f));
 		trigger.transform.rotation = Heading(1300f);
 		TrapTrigger trapTrigger = trigger.AddComponent<TrapTrigger>();
@@ -286,8 +301,8 @@ public static class LevelBuilder
 	{
 		GameObject container = Placeholders.Obj("Bonuses", root, Vector3.zero);
 		container.tag = "BonusContainer";
-		Bonus.BonusType[] types = { Bonus.BonusType.MONEY, Bonus.BonusType.ENERGY, Bonus.BonusType.SPECIALWEAPON, Bonus.BonusType.MONEY };
-		float[] places = { 750f, 900f, 1050f, 1200f };
+		Bonus.BonusType[] types = { Bonus.BonusType.MONEY, Bonus.BonusType.ENERGY, Bonus.BonusType.SPECIALWEAPON, Bonus.BonusType.MONEY, Bonus.BonusType.TRAPACTIVATION };
+		float[] places = { 750f, 900f, 1050f, 1200f, 1250f };
 		for (int i = 0; i < types.Length; i++)
 		{
 			GameObject bonus = Placeholders.Trigger("Bonus_" + types[i], container.transform, At(places[i], 0.25f, 1f), new Vector3(6f, 3f, 4f));

@@ -112,7 +112,10 @@ public static class Prefabs
 			Wheel(gfx + "_wheel_f", g, size.z * 0.35f);
 			Wheel(gfx + "_wheel_b", g, -size.z * 0.35f);
 			if (truck)
+			{
 				Placeholders.Obj("truck_tank", chassis, new Vector3(0f, 0.3f, -0.2f));
+				go.AddComponent<TrafficTruck>();
+			}
 			TrafficCar car = go.AddComponent<TrafficCar>();
 			car.explSource = Explosion;
 			return go;
@@ -155,7 +158,7 @@ public static class Prefabs
 	public static PoliceManager.SpawnSetup[] PoliceStages()
 	{
 		List<PoliceManager.SpawnSetup> stages = new List<PoliceManager.SpawnSetup>();
-		float[,] table = { { 0.05f, 1, 0, 0, 0 }, { 0.3f, 1, 1, 1, 0 }, { 0.6f, 1, 1, 1, 1 }, { 1f, 0, 0, 0, 0 } };
+		float[,] table = { { 0.25f, 1, 0, 0, 0 }, { 0.45f, 1, 1, 1, 0 }, { 0.65f, 1, 1, 1, 1 }, { 1f, 0, 0, 0, 0 } };
 		for (int i = 0; i < table.GetLength(0); i++)
 		{
 			PoliceManager.SpawnSetup s = new PoliceManager.SpawnSetup();

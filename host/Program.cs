@@ -26,7 +26,7 @@ public static class Program
 			else
 				script = args[i];
 		}
-		if (script == null)
+		if (script == null || script != "-" && !File.Exists(script))
 		{
 			Console.Error.WriteLine("usage: Host script.txt|- [--prefs DIR] [--language CODE] [--seed N]");
 			return 2;

@@ -52,8 +52,17 @@ public class Localizations
 		get { return Path.Combine(AppContext.BaseDirectory, "Resources", "Localization"); }
 	}
 
-	/// <summary>Loads the translation files (once) and starts in the player's language when it has texts.</summary>
+	/// <summary>Starts the interface's texts: loads the translation files (once), takes the player's language
+	/// setting (the language when it has texts) and forgets the listeners of an earlier start.</summary>
 	public void initialize()
+	{
+		LoadTexts();
+		mcLanguageCode = null;
+		listeners.Clear();
+		currentLanguage = CheckValidLanguage(mcLanguage);
+	}
+
+	protected void LoadTexts()
 	{
 		if (texts != null)
 			return;
@@ -67,7 +76,6 @@ public class Localizations
 		{
 			Debug.LogError("Localizations: no folder " + FolderPath);
 		}
-		currentLanguage = CheckValidLanguage(mcLanguage);
 	}
 
 	protected static Dictionary<string, string> Load(string file)
@@ -86,7 +94,7 @@ public class Localizations
 	/// <summary>Returns code when there are texts in that language, else "en".</summary>
 	public string CheckValidLanguage(string code)
 	{
-		initialize();
+		LoadTexts();
 		return null != code && texts.ContainsKey(code.ToLowerInvariant()) ? code.ToLowerInvariant() : DefaultLanguage;
 	}
 
@@ -104,7 +112,7 @@ public class Localizations
 	/// <summary>The text of key in the current language, else in English, else the key itself.</summary>
 	public string Get(string key)
 	{
-		initialize();
+		LoadTexts();
 		string text;
 		Dictionary<string, string> table;
 		if (null != currentLanguage && texts.TryGetValue(currentLanguage, out table) && table.TryGetValue(key, out text))

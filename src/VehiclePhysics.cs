@@ -29,6 +29,7 @@ public class VehiclePhysics : VehiclePhysicsSimple
 	protected bool aiEnabled = false;
 	protected bool aiLaneChosen = false;
 	protected float aiTrasversal = 0.25f;
+	protected bool changeRoadLineEnabled = true;
 	protected ContactData[] contacts = new ContactData[] { new ContactData(), new ContactData(), new ContactData(), new ContactData() };
 
 	public VehiclePhysics()
@@ -102,6 +103,14 @@ public class VehiclePhysics : VehiclePhysicsSimple
 		aiLaneChosen = false;
 	}
 
+	/// <summary>
+	/// A trap gate turns the AI's lane changes off while the car is inside it.
+	/// </summary>
+	public void ChangeRoadLineEnabled(bool value)
+	{
+		changeRoadLineEnabled = value;
+	}
+
 	protected override void UpdateInputs()
 	{
 		if (aiEnabled)
@@ -118,7 +127,7 @@ public class VehiclePhysics : VehiclePhysicsSimple
 
 	/// <summary>
 	/// Full throttle along the chosen lane; a car ahead in it sends this one to the other lane of its
-	/// side of the road when that is free, else it eases off behind it.
+	/// side of the road when that is free and lane changes are on, else it eases off behind it.
 	/// </summary>
 	protected void DriveAlongLane()
 	{
@@ -140,7 +149,7 @@ public class VehiclePhysics : VehiclePhysicsSimple
 		if (gap < range)
 		{
 			float otherLane = Mathf.Abs(aiTrasversal) < 0.5f ? aiTrasversal * 3.0f : aiTrasversal / 3.0f;
-			if (LaneGap(otherLane, -8.0f, range) >= range)
+			if (changeRoadLineEnabled && LaneGap(otherLane, -8.0f, range) >= range)
 				aiTrasversal = otherLane;
 			else if (gap < 8.0f + 0.5f * speed)
 				Throttle = gap < 8.0f + 0.25f * speed ? -1.0f : 0.0f;

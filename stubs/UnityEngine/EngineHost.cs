@@ -72,8 +72,11 @@ namespace UnityEngine
 			Time.Advance();
 			Input.BeginFrame();
 			Phase(0);
-			Phase(1);
-			Physics.Step(Time.fixedDeltaTime);
+			if (Time.timeScale > 0f)
+			{
+				Phase(1);
+				Physics.Step(Time.fixedDeltaTime);
+			}
 			Phase(2);
 			ResumeCoroutines(false);
 			Phase(-1);

@@ -67,17 +67,22 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
+		/// <summary>0 stops the game clock and the physics (no FixedUpdate); real time goes on.</summary>
+		public static float timeScale { get; set; } = 1f;
 
 		internal static void Advance()
 		{
 			frameCount++;
-			deltaTime = fixedDeltaTime = 0.02f;
-			time = realtimeSinceStartup = (float)(frameCount * 0.02);
+			fixedDeltaTime = 0.02f;
+			deltaTime = 0.02f * timeScale;
+			time += deltaTime;
+			realtimeSinceStartup = (float)(frameCount * 0.02);
 		}
 		internal static void Reset()
 		{
 			time = deltaTime = realtimeSinceStartup = 0f;
 			fixedDeltaTime = 0.02f;
+			timeScale = 1f;
 			frameCount = 0;
 		}
 	}
