@@ -59,6 +59,11 @@ public class Explosion : MonoBehaviour
         }
     }
     
+    void Start()
+    {
+        startExpl(TimeManager.Instance.MasterSource.TotalTime);
+    }
+    
     protected void SetAlpha(float value)
     {
         Color rgba = gameObject.renderer.material.GetColor("_TintColor");

@@ -3,8 +3,9 @@ using UnityEngine;
 using DALTETEC.Core;
 
 /// <summary>
-/// Plays the game's audio sources honouring the player's switches: sounds only while SoundsActive,
-/// music only while MusicActive. Switching one off stops what it started.
+/// Plays the game's audio sources honouring the player's switches: while SoundsActive is off the sources
+/// it plays are silent (muted, so a looping engine sound is heard again when it is switched back on); while
+/// MusicActive is off the music is silent.
 /// </summary>
 public class SoundsManager : MonoBehaviour
 {
@@ -25,40 +26,29 @@ public class SoundsManager : MonoBehaviour
 		set
 		{
 			soundsActive = value;
-			if (!soundsActive)
-			{
-				foreach (AudioSource source in playedSources)
-				{
-					if (source != null)
-						source.Stop();
-				}
-				playedSources.Clear();
-			}
+			playedSources.RemoveAll(delegate(AudioSource s) { return s == null || !s.isPlaying; });
+			foreach (AudioSource source in playedSources)
+				source.mute = !soundsActive;
 		}
 	}
 
-	/// <summary>Switching music off stops the music source; switching it back on plays it again.</summary>
 	public bool MusicActive
 	{
 		get { return musicActive; }
 		set
 		{
-			bool wasActive = musicActive;
 			musicActive = value;
-			if (musicSource == null)
-				return;
-			if (!musicActive)
-				musicSource.Stop();
-			else if (!wasActive)
-				musicSource.Play();
+			if (musicSource != null)
+				musicSource.mute = !musicActive;
 		}
 	}
 
 	public void PlaySource(AudioSource source)
 	{
-		if (!soundsActive || source == null)
+		if (source == null)
 			return;
 		playedSources.RemoveAll(delegate(AudioSource s) { return s == null || !s.isPlaying; });
+		source.mute = !soundsActive;
 		source.Play();
 		playedSources.Add(source);
 	}
@@ -66,8 +56,11 @@ public class SoundsManager : MonoBehaviour
 	public void PlayMusicSource(AudioSource source)
 	{
 		musicSource = source;
-		if (musicActive && source != null)
+		if (source != null)
+		{
+			source.mute = !musicActive;
 			source.Play();
+		}
 	}
 
 	void StopMusicSource()

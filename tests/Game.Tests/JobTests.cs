@@ -574,10 +574,11 @@ public class JobTests
 		Assert.True(engine.pitch > slowPitch + 0.1f, slowPitch + " -> " + engine.pitch);
 		World.Click("btSoundOn");
 		World.Run(0.1f);
-		Assert.Empty(System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying));
+		Assert.Empty(System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying && !a.mute));
 		World.Click("btSoundOff");
 		World.Run(0.1f);
-		Assert.Single(System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying && a.loop && a.clip.name.EndsWith("music")));
+		Assert.Single(System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying && !a.mute && a.loop && a.clip.name.EndsWith("music")));
+		Assert.True(engine.isPlaying && !engine.mute, "the engine is heard again");
 	}
 
 	[Fact]
@@ -655,7 +656,7 @@ public class JobTests
 		Assert.True(System.Array.Exists(World.Car.GetComponentsInChildren<ParticleSystem>(), p => p.name == "wheel_smoke(Clone)" && p.isPlaying));
 	}
 
-	[Fact(Skip = "nothing calls Explosion.startExpl: _startTime stays 0, so every explosion is at full scale, alpha 0 and inactive on its first frame")]
+	[Fact]
 	public void Job20_ExplosionGrowsFadesAndEnds()
 	{
 		World.Start();
