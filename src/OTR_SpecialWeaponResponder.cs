@@ -13,9 +13,7 @@ public class OTR_SpecialWeaponResponder : MonoBehaviour
 	void SpecialWeaponWaveDamage()
 	{
 		Health health = GetComponent<Health>();
-		if (null == health)
-			health = GetComponentInChildren<Health>();
-		if (health != null && health.Energy > 0.0f)
+		if (health.Energy > 0.0f)
 			health.ApplyDamage(waveDamage);
 	}
 }

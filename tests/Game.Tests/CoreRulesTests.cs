@@ -40,14 +40,23 @@ public class CoreRulesTests
 		Assert.True(World.RunUntil(() => World.Log.Contains("ReturnToOffgame empty_scene"), 6f));
 		Assert.InRange(Time.time - end, 4.9f, 5.1f);
 		Assert.True(World.RunUntil(() => World.Page == "NegRewardPage", 1f));
+		World.NoErrors();
 	}
 
 	[Fact]
-	public void HurryUpOnceThenTimeOut()
+	public void TimeLimitsHurryUpOnceThenTimeOut()
 	{
+		// Levels 1-3 give 3 minutes, the later ones 2.
+		string prefs = System.IO.Directory.CreateTempSubdirectory("gametest").FullName;
+		System.IO.File.WriteAllText(System.IO.Path.Combine(prefs, "prefs.txt"), "cl=3\ntutorialShown=1\n");
+		World.Start(prefs: prefs);
+		World.NewGameToRace("btContinueSP");
+		Assert.Equal("level_4", Application.loadedLevelName);
+		Assert.InRange(World.Game.GameplayTime, 119f, 120f);
 		World.Start();
 		World.NewGameToRace();
 		OTR_GameManager game = World.Game;
+		Assert.InRange(game.GameplayTime, 179f, 180f);
 		World.Set(game, "gameplayTime", 17f);
 		World.Run(0.5f);
 		Assert.DoesNotContain("HURRY UP!", World.Log);
@@ -68,6 +77,7 @@ public class CoreRulesTests
 		World.Teleport(2895f);
 		World.Run(0.2f);
 		Assert.Equal(OTR_GameManager.GameOverTypes.Timeout, game.GameOverType);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -91,6 +101,7 @@ public class CoreRulesTests
 		World.Run(0.1f);
 		Assert.Equal(OTR_GameManager.GameOverTypes.Finished, game.GameOverType);
 		Assert.Contains("You made it!", World.Screen);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -134,8 +145,9 @@ public class CoreRulesTests
 		Assert.True(World.RunUntil(() => World.Page == "RewardPage", 6f));
 		Assert.Equal(expected, PlayerPrefs.GetInt("ts", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("cl", 0));
-		World.Key("Space");
-		World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 30f);
+		World.Click("btContinue");
+		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 30f));
+		Assert.Equal("level_2", Application.loadedLevelName);
 		World.Game.AddScore(500);
 		World.Player<Health>().ApplyDamage(1000f);
 		Assert.True(World.RunUntil(() => World.Page == "NegRewardPage", 6f));
@@ -144,6 +156,36 @@ public class CoreRulesTests
 		Assert.Equal(expected, World.Game.Score);
 		Assert.Equal(expected, PlayerPrefs.GetInt("ts", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("cl", 0));
+		World.NoErrors();
+	}
+
+	[Fact]
+	public void FrontEndOutlivesLevelLoadsWithoutLeaks()
+	{
+		World.Start();
+		World.Run(1f);
+		int[] counts = new int[3];
+		for (int round = 0; round < 3; round++)
+		{
+			World.Click("btPlaySP");
+			World.Run(1f);
+			World.Key("Space");
+			Assert.True(World.RunUntil(() => World.Page == "IngamePage" && World.Game.GameState == OTR_GameManager.GameStates.Race, 30f));
+			World.Run(1f);
+			World.Click("btQuit");
+			World.Click("btYes");
+			Assert.True(World.RunUntil(() => World.Page == "StartPage", 3f));
+			World.Run(1f);
+			counts[round] = Object.FindObjectsOfType(typeof(Transform)).Length;
+			Assert.Single(Object.FindObjectsOfType(typeof(OTR_Interface)));
+			Assert.Single(Object.FindObjectsOfType(typeof(OTR_GameManager)));
+			Assert.Single(Object.FindObjectsOfType(typeof(TimeManager)));
+			Assert.Null(LevelRoot.Instance);
+			Assert.Null(GameObject.FindGameObjectWithTag("Player"));
+		}
+		Assert.Equal(counts[0], counts[2]);
+		Assert.Equal(counts[1], counts[2]);
+		World.NoErrors();
 	}
 
 	class Machine : FiniteStateMachine
@@ -226,6 +268,7 @@ public class CoreRulesTests
 		World.Run(1f);
 		Assert.Equal("en", Localizations.Instance.currentLanguage);
 		Assert.DoesNotContain("mcLanguageSelectorModule", World.Screen);
+		World.NoErrors();
 	}
 
 	[Fact]

@@ -38,6 +38,7 @@ public class InterfaceRulesTests
 		Assert.Null(ui.RemovePopup());
 		World.Click("btHelp");
 		Assert.True(clock.IsPaused);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -70,6 +71,7 @@ public class InterfaceRulesTests
 		Assert.DoesNotContain("Special weapon ready!", screen);
 		Assert.DoesNotContain("plain text", screen);
 		Assert.DoesNotContain("+250", screen);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -100,5 +102,63 @@ public class InterfaceRulesTests
 		World.Car.rigidbody.rotation = car.rotation = Quaternion.LookRotation(-car.forward);
 		World.Run(0.1f);
 		Assert.DoesNotContain("Wrong way!", World.Screen);
+		World.NoErrors();
+	}
+
+	[Fact]
+	public void BriefingAndCreditsPlayToTheirEnd()
+	{
+		World.Start();
+		World.Run(0.5f);
+		World.Click("btPlaySP");
+		int impacts = 0;
+		bool wasPlaying = false;
+		Assert.True(World.RunUntil(delegate
+		{
+			bool playing = World.Playing("impact").Length > 0;
+			impacts += playing && !wasPlaying ? 1 : 0;
+			wasPlaying = playing;
+			return Application.loadedLevelName == "level_1";
+		}, 13f));
+		Assert.Equal(3, impacts);
+		Assert.InRange(Time.time, 12f, 13.5f);
+
+		// The last level's final scene: credits to their end, then the reward page.
+		string prefs = System.IO.Directory.CreateTempSubdirectory("gametest").FullName;
+		System.IO.File.WriteAllText(System.IO.Path.Combine(prefs, "prefs.txt"), "cl=9\ntutorialShown=1\n");
+		World.Start(prefs: prefs);
+		World.NewGameToRace("btContinueSP");
+		World.Teleport(2895f);
+		Assert.True(World.RunUntil(() => World.Log.Contains("StartFinalScene - OTR_GameManager"), 6f));
+		Assert.DoesNotContain("mcTitleCrawlClass", World.Screen);
+		World.Run(1.1f);
+		Assert.Contains("mcTitleCrawlClass", World.Screen);
+		World.Run(11f);
+		Assert.Equal("IngamePage", World.Page);
+		Assert.True(World.RunUntil(() => World.Page == "RewardPage", 2.5f));
+		Assert.Contains("Level 10 completed", World.Screen);
+		World.NoErrors();
+	}
+
+	[Fact(Skip = "the stage keeps what earlier pages left: every level load adds a 'loading' mcOffgameClass that nothing removes (it stays under the HUD, \"Loading...\" and all), and quitting during the intro leaves the intro mask over the start page")]
+	public void StageShowsOnlyTheCurrentPage()
+	{
+		World.Start();
+		World.NewGameToRace();
+		Assert.DoesNotContain("Loading...", World.Screen);
+		World.Click("btQuit");
+		World.Click("btYes");
+		Assert.True(World.RunUntil(() => World.Page == "StartPage", 3f));
+		World.Click("btPlaySP");
+		World.Run(1f);
+		World.Key("Space");
+		Assert.True(World.RunUntil(() => World.Page == "IngamePage", 5f));
+		World.Run(2f);
+		World.Click("btQuit");
+		World.Click("btYes");
+		Assert.True(World.RunUntil(() => World.Page == "StartPage", 3f));
+		World.Run(1f);
+		Assert.DoesNotContain("mcIntroMaskClass", World.Screen);
+		Assert.DoesNotContain("Loading...", World.Screen);
 	}
 }

@@ -16,7 +16,7 @@ public class JobTests
 		Assert.Contains("tfLabel: \"Play\"", screen);
 		Assert.DoesNotContain("btContinueSP", screen);
 		Assert.NotNull(GameObject.Find("FrontEnd"));
-		Assert.Equal(0, EngineHost.ErrorCount);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -33,16 +33,17 @@ public class JobTests
 		Assert.Equal("level_1", Application.loadedLevelName);
 		World.Run(0.5f);
 		Assert.Contains("Reach the finish", World.Screen);
+		Assert.Contains("Level 1: Leave the city", World.Screen);
 		Assert.True(TimeManager.Instance.MasterSource.IsPaused);
 		Assert.Equal(OTR_GameManager.GameStates.Show, World.Game.GameState);
 		World.Run(5f);
 		Assert.False(TimeManager.Instance.MasterSource.IsPaused);
-		Assert.True(GameHost.Interface.PlayerData.TutorialHasBeenShown || World.Game.GameState == OTR_GameManager.GameStates.Show);
+		Assert.DoesNotContain("Reach the finish", World.Screen);
 		Assert.True(World.RunUntil(() => World.Screen.Contains("\"Ready...\""), 20f), World.Screen);
 		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 3f));
 		Assert.Contains("\"Go!\"", World.Screen);
 		Assert.True(GameHost.Interface.PlayerData.TutorialHasBeenShown);
-		Assert.Equal(0, EngineHost.ErrorCount);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -80,6 +81,7 @@ public class JobTests
 		GameHost.SetAxis("Vertical", 0.4f);
 		GameHost.SetAxis("Horizontal", -1f);
 		Assert.True(World.RunUntil(() => World.Screen.Contains("Wrong way!"), 10f), GameHost.State());
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -104,6 +106,10 @@ public class JobTests
 		Assert.Equal("level_2", Application.loadedLevelName);
 		Assert.Equal(1, World.Game.LevelId);
 		Assert.Equal(total, World.Game.Score);
+		World.Run(1f);
+		Assert.Contains("Level 2: The highway", World.Screen);
+		Assert.DoesNotContain("Reach the finish", World.Screen);
+		Assert.False(TimeManager.Instance.MasterSource.IsPaused);
 
 		World.Start(prefs: prefs);
 		World.Run(1f);
@@ -112,6 +118,7 @@ public class JobTests
 		Assert.True(World.RunUntil(() => World.Page == "IngamePage", 5f));
 		Assert.Equal("level_2", Application.loadedLevelName);
 		Assert.Equal(total, World.Game.Score);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -130,6 +137,7 @@ public class JobTests
 		Assert.Equal("level_1", Application.loadedLevelName);
 		Assert.Equal(0, World.Game.Score);
 		Assert.Equal(OTR_GameManager.GameStates.Show, World.Game.GameState);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -147,6 +155,7 @@ public class JobTests
 		Assert.Equal("StartPage", World.Page);
 		Assert.Contains("btPlaySP", World.Screen);
 		Assert.DoesNotContain("btContinueSP", World.Screen);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -197,6 +206,7 @@ public class JobTests
 		Assert.Equal(OTR_GameManager.GameOverTypes.Quit, World.Game.GameOverType);
 		Assert.True(World.RunUntil(() => World.Page == "StartPage", 3f), World.Logged);
 		Assert.Equal("empty_scene", Application.loadedLevelName);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -223,6 +233,7 @@ public class JobTests
 		World.Run(1f);
 		Assert.DoesNotContain("mcLanguageSelectorModule", World.Screen);
 		Assert.Contains("ontherungetaway_en_version_only", World.Logged);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -251,6 +262,7 @@ public class JobTests
 		World.Click("btHighScore");
 		Assert.Contains("Highscores (1):", World.Logged);
 		Assert.Contains("  1. 1234", World.Log);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -294,6 +306,7 @@ public class JobTests
 		Assert.True(flyer);
 		Assert.Equal(50f, energyGain, 1);
 		Assert.True(ready);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -325,6 +338,7 @@ public class JobTests
 		Assert.Null(GameObject.Find("energyWave(Clone)"));
 		Assert.True(World.Log.FindAll(l => l == "Die").Count > deaths, World.Logged);
 		Assert.True(World.Game.Score >= score + 200, GameHost.State());
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -355,6 +369,7 @@ public class JobTests
 		Assert.True(spawns > 6, "spawns " + spawns);
 		Assert.True(recycled > 0, "a pooled car comes again");
 		Assert.True(World.Active<TrafficCar>().Length <= 6);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -398,6 +413,7 @@ public class JobTests
 		Assert.False(overLimit);
 		Assert.True(chased, "a police car kept up with the player");
 		Assert.True(shooting, "the shooter fired at the player");
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -435,6 +451,7 @@ public class JobTests
 		World.Run(5f);
 		foreach (OTR_BombTarget mark in World.Active<OTR_BombTarget>())
 			Assert.True(mark.Missile != null && mark.Missile.active, "a mark outlives its missile");
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -461,6 +478,7 @@ public class JobTests
 		Assert.False(trap.active);
 		Assert.True(World.Player<PlayerKeyboardInputs>().enabled);
 		Assert.Equal(0f, World.Player<VehiclePhysics>().EngineNitroPower);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -502,6 +520,7 @@ public class JobTests
 		Assert.NotNull(World.Car.transform.Find("explosion(Clone)"));
 		World.Run(0.5f);
 		Assert.Contains("burned", World.Car.transform.Find("body").renderer.material.name);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -550,6 +569,7 @@ public class JobTests
 		forward.y = 0f;
 		Vector3 right = Vector3.Cross(Vector3.up, forward.normalized);
 		Assert.True(Vector3.Dot(camera.transform.position - car.position, right) > 2.5f);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -579,6 +599,7 @@ public class JobTests
 		World.Run(0.1f);
 		Assert.Single(System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying && !a.mute && a.loop && a.clip.name.EndsWith("music")));
 		Assert.True(engine.isPlaying && !engine.mute, "the engine is heard again");
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -611,6 +632,7 @@ public class JobTests
 		World.Click("btPlayAgain");
 		Assert.Equal("StartPage", World.Page);
 		Assert.DoesNotContain("btContinueSP", World.Screen);
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -654,6 +676,7 @@ public class JobTests
 		World.Car.rigidbody.velocity += World.Car.transform.right * 6f;
 		World.Run(0.06f);
 		Assert.True(System.Array.Exists(World.Car.GetComponentsInChildren<ParticleSystem>(), p => p.name == "wheel_smoke(Clone)" && p.isPlaying));
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -670,5 +693,6 @@ public class JobTests
 		Assert.True(explosion.localScale.x > scale.x && explosion.renderer.material.GetColor("_TintColor").a < fade);
 		World.Run(4.5f);
 		Assert.False(explosion.gameObject.active);
+		World.NoErrors();
 	}
 }

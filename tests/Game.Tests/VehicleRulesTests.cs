@@ -91,6 +91,7 @@ public class VehicleRulesTests
 		Assert.Equal(0f, losses[1]);
 		Assert.InRange(losses[2], 4f, 7f);
 		Assert.NotNull(car.Find("debris(Clone)"));
+		World.NoErrors();
 	}
 
 	[Fact]
@@ -116,20 +117,146 @@ public class VehicleRulesTests
 		Assert.Equal(2, deaths.deaths);
 	}
 
+	static AudioSource[] Ricochets()
+	{
+		return System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying && a.clip != null && a.clip.name.StartsWith("ricochet"));
+	}
+
 	[Fact]
-	public void TruckBlastAtRampWrecksAround()
+	public void BlastsAndShotsDamageByDistanceAndTime()
 	{
 		World.Start();
 		World.NewGameToRace();
-		TrafficCar[] cars = World.Active<TrafficCar>();
-		TrafficCar near = cars[0];
-		Vector3 at = near.transform.position;
-		near.TrafficTruckExplosion(at + new Vector3(25f, 0f, 0f));
-		Assert.Equal(50f, near.GetComponent<Health>().Energy, 0);
-		near.TrafficTruckExplosion(at + new Vector3(0f, 30f, 60f));
-		Assert.Equal(50f, near.GetComponent<Health>().Energy, 0);
-		near.TrafficTruckExplosion(at + new Vector3(0f, 40f, 10f));
-		Assert.Equal(0f, near.GetComponent<Health>().Energy);
+		TrafficCar car = World.Active<TrafficCar>()[0];
+		Health health = car.GetComponent<Health>();
+		Vector3 at = car.transform.position;
+		// A missile's blast falls off linearly to nothing at its radius.
+		Missile.MissileExplosionData blast = new Missile.MissileExplosionData();
+		blast.damage = 40f;
+		blast.damageRadius = 10f;
+		blast.explPos = at + new Vector3(0f, 0f, 10.5f);
+		car.OnMissileExplosion(blast);
+		Assert.Equal(100f, health.Energy);
+		blast.explPos = at + new Vector3(0f, 6f, 0f);
+		car.OnMissileExplosion(blast);
+		Assert.Equal(84f, health.Energy, 1);
+		health.Energy = 100f;
+		// A truck's blast reaches 50 m on the ground, whatever the height.
+		car.TrafficTruckExplosion(at + new Vector3(30f, 0f, 40f));
+		Assert.Equal(100f, health.Energy);
+		car.TrafficTruckExplosion(at + new Vector3(0f, 30f, 49f));
+		Assert.Equal(80f, health.Energy, 1);
+		car.TrafficTruckExplosion(at + new Vector3(0f, 40f, 45f));
+		Assert.Equal(0f, health.Energy);
 		Assert.Contains("Traffic Die", World.Log);
+
+		// A truck running onto a ramp blows up, with the cars around it.
+		TrafficTruck truck = null;
+		Assert.True(World.Drive(() => (truck = System.Array.Find(World.Active<TrafficTruck>(), t => t.GetComponent<Health>().Energy > 0f)) != null, 40f), "no truck came");
+		TrafficCar[] around = System.Array.FindAll(World.Active<TrafficCar>(), c => Vector3.Distance(c.transform.position, truck.transform.position) < 20f && c.GetComponent<Health>().Energy > 0f);
+		truck.SendMessage("HitRamp");
+		Assert.Equal(0f, truck.GetComponent<Health>().Energy);
+		Assert.All(around, c => Assert.Equal(0f, c.GetComponent<Health>().Energy));
+
+		// A gunner shoots every half second while on: a point of damage, sparkles and a ricochet each time.
+		Health player = World.Player<Health>();
+		ShooterFake gun = new GameObject("gun").AddComponent<ShooterFake>();
+		gun.TargetRef = World.Car;
+		World.Run(1f);
+		float energy = player.Energy;
+		Assert.Empty(Ricochets());
+		gun.ShootEnabled = true;
+		World.Run(2.2f);
+		Assert.Equal(energy - 5f * gun.damagePerShot, player.Energy, 1);
+		Assert.NotNull(World.Car.transform.Find("shot_sparkles(Clone)"));
+		Assert.NotEmpty(Ricochets());
+		gun.ShootEnabled = false;
+		World.Run(1f);
+		Assert.Equal(energy - 5f * gun.damagePerShot, player.Energy, 1);
+		World.NoErrors();
+	}
+
+	[Fact]
+	public void VehiclePhysicsAiSteeringAndRestore()
+	{
+		World.Start();
+		World.NewGameToRace();
+		VehiclePhysics car = World.Player<VehiclePhysics>();
+		World.Teleport(300f, 0.75f, 0f);
+		GameHost.SetAxis("Vertical", 1f);
+		World.Run(2f);
+		float speed2 = car.Speed;
+		World.Run(3f);
+		Assert.True(car.Speed > speed2 && car.Speed > 100f, speed2 + " -> " + car.Speed);
+		Assert.True(car.Engine.RPM > 1000f);
+		GameHost.SetAxis("Vertical", 0f);
+		float coasting = car.Speed;
+		World.Run(1f);
+		Assert.InRange(car.Speed, coasting - 30f, coasting - 0.5f);
+		GameHost.SetAxis("Vertical", -1f);
+		World.Run(12f);
+		Assert.True(Vector3.Dot(car.rigidbody.velocity, World.Car.transform.forward) < -1f, "reversing");
+		Assert.InRange(car.Speed, 5f, 37f);
+		GameHost.SetAxis("Vertical", 0f);
+
+		// The player's AI drives the car along its lane.
+		World.Teleport(1500f, 0.3f, 20f);
+		World.Car.SendMessage("SetAIEnabled", true);
+		World.Run(4f);
+		Assert.False(World.Player<PlayerKeyboardInputs>().enabled);
+		Assert.True(car.Speed > 100f);
+		float across = World.Player<VehicleTrackData>().Trasversal;
+		Assert.True(Mathf.Abs(across - 0.25f) < 0.15f || Mathf.Abs(across - 0.75f) < 0.15f, "on a lane: " + across);
+		World.Car.SendMessage("SetAIEnabled", false);
+		Assert.True(World.Player<PlayerKeyboardInputs>().enabled);
+
+		// Traffic keeps its lane at its cruise speed; a flipped car is put back on its lane after 2 s.
+		TrafficCar traffic = System.Array.Find(World.Active<TrafficCar>(), t => !t.IsChangingLane && World.Now - t.spawnTime > 2f);
+		VehicleTrackData track = traffic.GetComponent<VehicleTrackData>();
+		float lane = track.Trasversal;
+		World.Run(1f);
+		Assert.Equal(lane, track.Trasversal, 1);
+		Assert.InRange(traffic.GetComponent<VehiclePhysicsSimple>().CurrentSpeed / VehicleUtils.ToMetersPerSecs, 100f, 160f);
+		traffic.transform.rotation = Quaternion.AngleAxis(180f, traffic.transform.forward) * traffic.transform.rotation;
+		traffic.rigidbody.rotation = traffic.transform.rotation;
+		World.Run(1.5f);
+		Assert.True(traffic.transform.up.y < 0f);
+		World.Run(1f);
+		Assert.True(traffic.transform.up.y > 0.9f);
+		Assert.True(Mathf.Abs(Mathf.Abs(track.Trasversal) - 0.5f) < 0.3f, "back on a lane: " + track.Trasversal);
+		World.NoErrors();
+	}
+
+	[Fact]
+	public void AiSensorRegions()
+	{
+		World.Start();
+		World.NewGameToRace();
+		TrafficCar car = World.Active<TrafficCar>()[0];
+		VehicleAISensor sensor = car.GetComponent<VehicleAIBase>().sensor;
+		VehicleTrackData track = car.GetComponent<VehicleTrackData>();
+		Vector3 forward = track.TokenTangent, right = Vector3.Cross(Vector3.up, forward);
+		GameObject Put(float x, float z)
+		{
+			GameObject go = new GameObject("probe");
+			go.transform.position = car.transform.position + right * x + forward * z;
+			VehiclesManager.Instance.AddVehicle(go);
+			return go;
+		}
+		foreach (GameObject other in VehiclesManager.Instance.Vehicles.ToArray())
+			if (other != null && other != car.gameObject)
+				other.active = false;
+		GameObject front = Put(0.5f, 20f), farFront = Put(0f, 40f), rear = Put(-1f, -10f), left = Put(-5f, 3f), right2 = Put(6f, -7f), behindLeft = Put(-3f, -20f);
+		Put(0f, 70f);
+		Put(12f, 0f);
+		Assert.Same(front, sensor.GetNearestNeighbour(VehicleAISensor.Region.FRONT));
+		Assert.Same(rear, sensor.GetNearestNeighbour(VehicleAISensor.Region.REAR));
+		Assert.Same(left, sensor.GetNearestNeighbour(VehicleAISensor.Region.LEFT));
+		Assert.Same(right2, sensor.GetNearestNeighbour(VehicleAISensor.Region.RIGHT));
+		Assert.Same(behindLeft, sensor.GetNearestNeighbour(VehicleAISensor.Region.LEFT_BEHIND));
+		Assert.Same(right2, sensor.GetNearestNeighbour(VehicleAISensor.Region.RIGHT_BEHIND));
+		front.active = false;
+		Assert.Same(farFront, sensor.GetNearestNeighbour(VehicleAISensor.Region.FRONT));
+		World.NoErrors();
 	}
 }

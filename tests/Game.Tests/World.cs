@@ -69,6 +69,12 @@ public static class World
 		get { return GameHost.GameManager; }
 	}
 
+	/// <summary>Fails with the logged errors (the engine logs a script's exception and goes on) if there were any.</summary>
+	public static void NoErrors()
+	{
+		Assert.True(EngineHost.ErrorCount == 0, string.Join("\n", Log.FindAll(l => l.StartsWith("Error: "))));
+	}
+
 	/// <summary>The log since the start, one string (to look for a line).</summary>
 	public static string Logged
 	{
@@ -165,10 +171,45 @@ public static class World
 		body.angularVelocity = Vector3.zero;
 	}
 
+	/// <summary>Stops the traffic manager's spawning and takes every pooled car off the road.</summary>
+	public static List<TrafficCar> ClearTraffic()
+	{
+		TrafficManager manager = TrafficManager.Instance;
+		manager.spawnDeltaTime = 1000f;
+		List<TrafficCar> pool = (List<TrafficCar>)typeof(TrafficManager).GetField("carsPool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+		foreach (TrafficCar car in pool)
+		{
+			car.used = false;
+			car.gameObject.SetActiveRecursively(false);
+		}
+		return pool;
+	}
+
+	/// <summary>Puts a pooled traffic car on a lane (0..3) at a track position with a cruise speed (km/h), as TrafficManager does.</summary>
+	public static TrafficCar SpawnTraffic(TrafficCar car, int lane, float trackPos, float cruiseKmh)
+	{
+		TrafficCar.SpawnData data = new TrafficCar.SpawnData();
+		data.roadLane = lane;
+		data.trackPos = trackPos;
+		data.trackBranch = RacingManager.Instance.track.GetRootBranch();
+		car.used = true;
+		car.spawnTime = Now;
+		car.gameObject.SetActiveRecursively(true);
+		car.gameObject.BroadcastMessage("Spawn", data);
+		Set(car, "cruiseSpeedKmh", cruiseKmh);
+		return car;
+	}
+
 	/// <summary>Sets a script's protected field (a state the test starts from).</summary>
 	public static void Set(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	/// <summary>The game's clock (TimeManager's master time).</summary>
+	public static float Now
+	{
+		get { return TimeManager.Instance.MasterSource.TotalTime; }
 	}
 
 	public static float TrackPos
