@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The start scene: the persistent front end "FrontEnd" (TimeManager first, so its clock advances
 /// before the other scripts, SoundsManager and the OnLoadNewLevel receiver FrontEnd) holding the
-/// Interface, GameManagers and the UICamera. The Interface wakes before GameManagers, whose
+/// Interface and GameManagers, and the scene's UICamera. The Interface wakes before GameManagers, whose
 /// OTR_GameManager.Awake looks it up by tag.
 /// </summary>
 public static class FrontEndBuilder
@@ -50,9 +50,18 @@ public static class FrontEndBuilder
 		weapons.weaponsPrefabs = new List<GameObject> { Prefabs.EnergyWave, Prefabs.Bullseye };
 		managers.AddComponent<NorronorAPIManager>();
 
-		GameObject uiCamera = Placeholders.Obj("UICamera", root.transform, Vector3.zero);
+		BuildUICamera();
+		Placeholders.Wake();
+	}
+
+	/// <summary>
+	/// The scene's UI camera: the Flash stand-in's stage lives on it and goes with its scene, so what a
+	/// page leaves on the stage is gone after a load (the Interface takes the new stage on each page).
+	/// </summary>
+	public static void BuildUICamera()
+	{
+		GameObject uiCamera = Placeholders.Obj("UICamera", null, Vector3.zero);
 		uiCamera.AddComponent<Camera>();
 		uiCamera.AddComponent<MovieClipOverlayCameraBehaviour>();
-		Placeholders.Wake();
 	}
 }

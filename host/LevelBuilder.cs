@@ -21,6 +21,7 @@ public static class LevelBuilder
 	public static void BuildEmpty()
 	{
 		Placeholders.Obj("Camera", null, new Vector3(0f, 1f, -10f)).AddComponent<Camera>();
+		FrontEndBuilder.BuildUICamera();
 	}
 
 	public static void Build(int level)
@@ -40,6 +41,7 @@ public static class LevelBuilder
 		BuildHelicopter(player.gameObject);
 		BuildTrap(level == Levels);
 		BuildBonuses();
+		FrontEndBuilder.BuildUICamera();
 		GameObject billboard = Placeholders.Box("Billboard", root, At(500f, 2.2f, 6f), new Vector3(6f, 3f, 0.2f), Prefabs.Glass);
 		billboard.AddComponent<BillboardObject>();
 		if (level == Levels)

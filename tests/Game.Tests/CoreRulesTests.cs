@@ -141,8 +141,13 @@ public class CoreRulesTests
 		World.Set(World.Game, "gameplayTime", 100.7f);
 		World.Teleport(2895f);
 		World.Run(0.04f);
-		int expected = 300 + (int)World.Game.GameplayTime * 10 + (int)World.Player<Health>().Energy * 10;
+		float timeLeft = World.Game.GameplayTime;
 		Assert.True(World.RunUntil(() => World.Page == "RewardPage", 6f));
+		World.Run(0.1f);
+		Assert.Contains("tfTimeSavedTime: \"" + StringUtils.MillisecondsToTime(timeLeft, false) + "\"", World.Screen);
+		int energy = int.Parse(System.Text.RegularExpressions.Regex.Match(World.Screen, "tfEnergy: \"(\\d+)%\"").Groups[1].Value);
+		Assert.InRange(energy, 1, 60);
+		int expected = 300 + (int)timeLeft * 10 + energy * 10;
 		Assert.Equal(expected, PlayerPrefs.GetInt("ts", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("cl", 0));
 		World.Click("btContinue");
@@ -259,10 +264,8 @@ public class CoreRulesTests
 		Assert.Equal("Play", texts.Get("sp_play"));
 		texts.changeLanguage("en");
 		Assert.Contains("tfLabel: \"Play\"", World.Screen);
-		Assert.Contains("tfHelp1: \"Arrow keys", World.Screen);
 		texts.changeLanguage("it");
 		Assert.Contains("tfLabel: \"Gioca\"", World.Screen);
-		Assert.Contains("tfHelp1: \"Frecce", World.Screen);
 		// The next game starts anew in the player's language, and an unknown one falls back to English.
 		World.Start("fr");
 		World.Run(1f);

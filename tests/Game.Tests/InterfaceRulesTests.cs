@@ -140,7 +140,7 @@ public class InterfaceRulesTests
 		World.NoErrors();
 	}
 
-	[Fact(Skip = "the stage keeps what earlier pages left: every level load adds a 'loading' mcOffgameClass that nothing removes (it stays under the HUD, \"Loading...\" and all), and quitting during the intro leaves the intro mask over the start page")]
+	[Fact]
 	public void StageShowsOnlyTheCurrentPage()
 	{
 		World.Start();

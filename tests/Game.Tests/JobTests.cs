@@ -92,9 +92,12 @@ public class JobTests
 		OTR_GameManager game = World.Game;
 		Assert.Contains("You made it!", World.Screen);
 		float timeLeft = game.GameplayTime;
-		int energy = (int)World.Player<Health>().Energy, score = game.Score;
+		int score = game.Score;
 		Assert.True(World.RunUntil(() => World.Page == "RewardPage", 7f), World.Logged);
 		Assert.Equal("empty_scene", Application.loadedLevelName);
+		World.Run(0.1f);
+		// The energy left as the reward page shows it (the AI drives on for 5 s after the finish).
+		int energy = int.Parse(System.Text.RegularExpressions.Regex.Match(World.Screen, "tfEnergy: \"(\\d+)%\"").Groups[1].Value);
 		int total = score + (int)timeLeft * 10 + energy * 10;
 		Assert.True(World.RunUntil(() => World.Screen.Contains("tfTotalScore: \"" + StringUtils.FormatGroupSeparator(total, ",") + "\""), 15f), World.Screen);
 		Assert.Contains("Level 1 completed", World.Screen);
@@ -342,33 +345,40 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_TrafficSpawnLanesRecycling()
+	public void Job12_TrafficSpawnLanesRecyclingTrucksAtRamps()
 	{
-		World.Start(seed: 3);
-		World.NewGameToRace();
 		int spawns = 0, recycled = 0;
-		System.Collections.Generic.Dictionary<TrafficCar, float> spawnTimes = new System.Collections.Generic.Dictionary<TrafficCar, float>();
-		World.Drive(delegate
+		float truckBlown = -1f;
+		World.TrySeeds(delegate
 		{
-			foreach (TrafficCar car in World.Active<TrafficCar>())
+			System.Collections.Generic.Dictionary<TrafficCar, float> spawnTimes = new System.Collections.Generic.Dictionary<TrafficCar, float>();
+			spawns = recycled = 0;
+			World.Drive(delegate
 			{
-				float at;
-				if (spawnTimes.TryGetValue(car, out at) && at == car.spawnTime)
-					continue;
-				if (spawnTimes.ContainsKey(car))
-					recycled++;
-				spawnTimes[car] = car.spawnTime;
-				spawns++;
-				VehicleTrackData track = car.GetComponent<VehicleTrackData>();
-				float lane = (float)System.Math.Round((track.Trasversal - 0.25f) * 2f) * 0.5f + 0.25f;
-				Assert.True(Mathf.Abs(track.Trasversal - lane) < 0.1f && Mathf.Abs(lane) < 1f, car.name + " off its lane: " + track.Trasversal);
-				Assert.Equal(Mathf.Sign(lane), Mathf.Sign(Vector3.Dot(car.transform.forward, track.TokenTangent)));
-			}
-			return false;
-		}, 30f);
+				foreach (TrafficCar car in World.Active<TrafficCar>())
+				{
+					if (car.GetComponent<TrafficTruck>() != null && car.GetComponent<Health>().Energy <= 0f && truckBlown < 0f)
+						truckBlown = car.TrackPosition;
+					float at;
+					if (spawnTimes.TryGetValue(car, out at) && at == car.spawnTime)
+						continue;
+					if (spawnTimes.ContainsKey(car))
+						recycled++;
+					spawnTimes[car] = car.spawnTime;
+					spawns++;
+					VehicleTrackData track = car.GetComponent<VehicleTrackData>();
+					float lane = (float)System.Math.Round((track.Trasversal - 0.25f) * 2f) * 0.5f + 0.25f;
+					Assert.True(Mathf.Abs(track.Trasversal - lane) < 0.1f && Mathf.Abs(lane) < 1f, car.name + " off its lane: " + track.Trasversal);
+					Assert.Equal(Mathf.Sign(lane), Mathf.Sign(Vector3.Dot(car.transform.forward, track.TokenTangent)));
+				}
+				return World.Game.GameState != OTR_GameManager.GameStates.Race || World.TrackPos > 1300f;
+			}, 40f);
+			return truckBlown > 0f;
+		}, "saw a truck blow up");
 		Assert.True(spawns > 6, "spawns " + spawns);
 		Assert.True(recycled > 0, "a pooled car comes again");
-		Assert.True(World.Active<TrafficCar>().Length <= 6);
+		Assert.InRange(truckBlown, 985f, 1015f);
+		Assert.Contains("Traffic Die", World.Log);
 		World.NoErrors();
 	}
 

@@ -271,5 +271,19 @@ public class RaceRulesTests
 		World.Run(0.4f);
 		Assert.Equal(0f, late.GetComponent<Health>().Energy);
 		World.NoErrors();
+
+		// The last level's final trap holds its shot 10 s instead of 2.5.
+		string prefs = System.IO.Directory.CreateTempSubdirectory("gametest").FullName;
+		System.IO.File.WriteAllText(System.IO.Path.Combine(prefs, "prefs.txt"), "cl=9\ntutorialShown=1\n");
+		World.Start(prefs: prefs);
+		World.NewGameToRace("btContinueSP");
+		Assert.Equal(TrapBehaviour.TrapType.Final, GameObject.Find("trap_go").GetComponent<TrapBehaviour>().trapType);
+		World.Teleport(1290f, 0.75f, 30f);
+		Assert.True(World.RunUntil(() => GameCamera.Instance.State == (int)GameCamera.States.TrapCam, 2f));
+		World.Run(9.5f);
+		Assert.Equal((int)GameCamera.States.TrapCam, GameCamera.Instance.State);
+		World.Run(0.7f);
+		Assert.Equal((int)GameCamera.States.FollowVehicle, GameCamera.Instance.State);
+		World.NoErrors();
 	}
 }
