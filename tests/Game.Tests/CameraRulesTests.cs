@@ -67,6 +67,21 @@ public class CameraRulesTests
 		Assert.InRange(World.Log.FindAll(l => l == "GO TO REWARD").Count, 1, 1);
 		World.Run(0.1f);
 		Assert.Equal("StartPage", World.Page);
+
+		// On the last level, once finished, the happy state frames the final scene from FinalCameraTransform and drifts.
+		string prefs = System.IO.Directory.CreateTempSubdirectory("gametest").FullName;
+		System.IO.File.WriteAllText(System.IO.Path.Combine(prefs, "prefs.txt"), "cl=9\ntutorialShown=1\n");
+		World.Start(prefs: prefs);
+		World.NewGameToRace("btContinueSP");
+		World.Teleport(2895f);
+		Assert.True(World.RunUntil(() => World.Game.GameOverType == OTR_GameManager.GameOverTypes.Finished, 1f));
+		camera = Camera.mainCamera;
+		states = camera.GetComponent<OTR_CameraStates>();
+		Transform mark = GameObject.Find("FinalCameraTransform").transform;
+		states.OnHappyCameraEnter(0f);
+		Assert.Equal(mark.position, camera.transform.position);
+		states.OnHappyCameraExec(0f);
+		Assert.Equal(mark.position.x - 0.2f * TimeManager.Instance.MasterSource.DeltaTime, camera.transform.position.x, 4);
 		World.NoErrors();
 	}
 }

@@ -64,6 +64,7 @@ public class CoreRulesTests
 		World.Run(0.6f);
 		Assert.Single(World.Log.FindAll(l => l == "HURRY UP!"));
 		Assert.Contains("Hurry up!", World.Screen);
+		Assert.NotEmpty(World.Playing("hurry_up"));
 		Assert.Contains("tfTime: \"00:15\"", World.Screen);
 		World.Run(3f);
 		Assert.Single(World.Log.FindAll(l => l == "HURRY UP!"));
@@ -193,6 +194,38 @@ public class CoreRulesTests
 		World.NoErrors();
 	}
 
+	[Fact]
+	public void AllTenLevelsInARowThenPlayAgain()
+	{
+		World.Start();
+		World.NewGameToRace();
+		for (int level = 1; level <= 10; level++)
+		{
+			Assert.Equal("level_" + level, Application.loadedLevelName);
+			Assert.InRange(World.Game.GameplayTime, level <= 3 ? 179f : 119f, level <= 3 ? 180f : 120f);
+			World.Teleport(2895f);
+			Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.EndGood, 1f), "level " + level + ": " + GameHost.State());
+			if (level == 10)
+			{
+				Assert.True(World.RunUntil(() => World.Log.Contains("StartFinalScene - OTR_GameManager"), 6f));
+				World.Run(1.5f);
+				World.Key("Space");
+			}
+			Assert.True(World.RunUntil(() => World.Page == "RewardPage", 7f), "level " + level);
+			Assert.Equal(level, PlayerPrefs.GetInt("cl", -1));
+			World.Run(0.5f);
+			World.Key("Space");
+			if (level < 10)
+				Assert.True(World.RunUntil(() => World.Page == "IngamePage" && World.Game.GameState == OTR_GameManager.GameStates.Race, 30f), "level " + (level + 1));
+		}
+		Assert.Equal("FinalRewardPage", World.Page);
+		Assert.Equal(0, PlayerPrefs.GetInt("cl", -1));
+		World.Run(0.1f);
+		World.Click("btPlayAgain");
+		Assert.Equal("StartPage", World.Page);
+		World.NoErrors();
+	}
+
 	class Machine : FiniteStateMachine
 	{
 		public FSMObject Fsm { get { return fsmObject; } }
@@ -266,6 +299,15 @@ public class CoreRulesTests
 		Assert.Contains("tfLabel: \"Play\"", World.Screen);
 		texts.changeLanguage("it");
 		Assert.Contains("tfLabel: \"Gioca\"", World.Screen);
+		// The game's pages follow: the briefing, the HUD and the flyers speak Italian.
+		World.Click("btPlaySP");
+		World.Run(1f);
+		Assert.Contains("I soldi sono nel bagagliaio", World.Screen);
+		World.Key("Space");
+		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 30f));
+		Assert.Contains("tfTimeLabel: \"Tempo\"", World.Screen);
+		Assert.Contains("tfScoreLabel: \"Punti\"", World.Screen);
+		Assert.Contains("tfLabel: \"Via!\"", World.Screen);
 		// The next game starts anew in the player's language, and an unknown one falls back to English.
 		World.Start("fr");
 		World.Run(1f);

@@ -84,6 +84,7 @@ public class InterfaceRulesTests
 		World.Run(0.1f);
 		Assert.Contains("mcDamageBar 25/100", World.Screen);
 		Assert.Contains("tfLabel: \"Energy low!\"", World.Screen);
+		Assert.NotEmpty(World.Playing("energy_low"));
 		World.Run(0.5f);
 		string fill1 = World.Screen.Contains("mcDamageFill 2/2") ? "2" : "1";
 		World.Run(0.3f);

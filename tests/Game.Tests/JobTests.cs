@@ -16,6 +16,13 @@ public class JobTests
 		Assert.Contains("tfLabel: \"Play\"", screen);
 		Assert.DoesNotContain("btContinueSP", screen);
 		Assert.NotNull(GameObject.Find("FrontEnd"));
+		// The help page opens over the start page and closes with Back.
+		Assert.DoesNotContain("Arrow keys", screen);
+		World.Click("btHelp");
+		Assert.Contains("tfHelp1: \"Arrow keys", World.Screen);
+		World.Click("btBack");
+		Assert.DoesNotContain("Arrow keys", World.Screen);
+		Assert.Contains("btPlaySP", World.Screen);
 		World.NoErrors();
 	}
 
@@ -100,6 +107,8 @@ public class JobTests
 		int energy = int.Parse(System.Text.RegularExpressions.Regex.Match(World.Screen, "tfEnergy: \"(\\d+)%\"").Groups[1].Value);
 		int total = score + (int)timeLeft * 10 + energy * 10;
 		Assert.True(World.RunUntil(() => World.Screen.Contains("tfTotalScore: \"" + StringUtils.FormatGroupSeparator(total, ",") + "\""), 15f), World.Screen);
+		Assert.NotEmpty(World.Playing("reward_total_end"));
+		Assert.NotEmpty(World.Playing("interface_music"));
 		Assert.Contains("Level 1 completed", World.Screen);
 		Assert.Contains("tfTimeSavedScore: \"" + StringUtils.FormatGroupSeparator((int)timeLeft * 10, ",") + "\"", World.Screen);
 		Assert.Equal(1, PlayerPrefs.GetInt("cl", 0));
@@ -135,6 +144,10 @@ public class JobTests
 		string screen = World.Screen;
 		Assert.Contains("tfLevelLabel: \"Time's up!\"", screen);
 		Assert.Contains("btTryAgain", screen);
+		World.Click("btHelp");
+		Assert.Contains("tfHelp1: \"Arrow keys", World.Screen);
+		World.Click("btBack");
+		Assert.DoesNotContain("Arrow keys", World.Screen);
 		World.Click("btTryAgain");
 		Assert.True(World.RunUntil(() => World.Page == "IngamePage", 5f));
 		Assert.Equal("level_1", Application.loadedLevelName);
@@ -253,6 +266,8 @@ public class JobTests
 		World.Run(1f);
 		World.Key("Space");
 		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 30f));
+		World.Click("mcNorronorLogo");
+		Assert.Equal(2, World.Log.FindAll(l => l.StartsWith("ExternalEval: window.open")).Count);
 		World.Game.AddScore(1234);
 		World.Player<Health>().ApplyDamage(500f);
 		Assert.True(World.RunUntil(() => World.Page == "NegRewardPage", 7f), World.Logged);
@@ -289,10 +304,10 @@ public class JobTests
 				if (moneyWas && !money.active)
 				{
 					scoreGain = World.Game.Score - score;
-					flyer = World.Screen.Contains("\"+100\"");
+					flyer = World.Screen.Contains("\"+100\"") && World.Playing("bonus_money").Length > 0;
 				}
 				if (energyWas && !energy.active)
-					energyGain = health.Energy - lastEnergy;
+					energyGain = World.Playing("bonus_energy").Length > 0 ? health.Energy - lastEnergy : -1f;
 				moneyWas = money.active;
 				energyWas = energy.active;
 				score = World.Game.Score;
@@ -432,6 +447,7 @@ public class JobTests
 		System.Collections.Generic.HashSet<Missile> missiles = new System.Collections.Generic.HashSet<Missile>();
 		System.Collections.Generic.HashSet<OTR_BombTarget> seenMarks = new System.Collections.Generic.HashSet<OTR_BombTarget>();
 		int explosions = 0, misplaced = 0;
+		bool rotor = false, launch = false;
 		float nearest = float.MaxValue;
 		World.TrySeeds(delegate
 		{
@@ -446,6 +462,8 @@ public class JobTests
 						misplaced++;
 				}
 				explosions = Mathf.Max(explosions, System.Array.FindAll(Object.FindObjectsOfType(typeof(Transform)), t => t.name == "explosion(Clone)").Length);
+				rotor |= World.Playing("helicopter").Length > 0;
+				launch |= World.Playing("missile_launch").Length > 0;
 				if (World.Logged.Contains("HELICOPTER SPAWNED"))
 					nearest = Mathf.Min(nearest, Vector3.Distance(helicopter.transform.position, World.Car.transform.position));
 				return World.Game.GameState != OTR_GameManager.GameStates.Race || World.TrackPos > 1400f;
@@ -458,6 +476,7 @@ public class JobTests
 		Assert.True(seenMarks.Count >= missiles.Count);
 		Assert.Equal(0, misplaced);
 		Assert.True(explosions > 0);
+		Assert.True(rotor && launch, "the rotor and the launches are heard");
 		World.Run(5f);
 		foreach (OTR_BombTarget mark in World.Active<OTR_BombTarget>())
 			Assert.True(mark.Missile != null && mark.Missile.active, "a mark outlives its missile");
@@ -469,6 +488,8 @@ public class JobTests
 	{
 		World.TrySeeds(() => World.Drive(() => GameCamera.Instance.State == (int)GameCamera.States.TrapCam, 30f, 0.75f), "set off the trap");
 		Assert.Contains("******** Activate TRAP ", World.Log);
+		Assert.NotEmpty(World.Playing("trap_activation"));
+		Assert.NotEmpty(World.Playing("trap_go"));
 		Assert.Equal(1f, World.Player<VehiclePhysics>().EngineNitroPower);
 		Assert.False(World.Player<PlayerKeyboardInputs>().enabled);
 		Camera camera = Camera.mainCamera;
@@ -595,6 +616,8 @@ public class JobTests
 		World.Key("Space");
 		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 30f));
 		Assert.NotEmpty(World.Playing("go"));
+		Assert.NotEmpty(World.Playing("music"));
+		Assert.Empty(World.Playing("interface_music"));
 		AudioSource engine = System.Array.Find(World.Playing("engine"), a => a.gameObject == World.Car);
 		Assert.True(engine.isPlaying && engine.loop);
 		GameHost.SetAxis("Vertical", -1f);

@@ -182,6 +182,8 @@ public class RaceRulesTests
 		car.SendMessage("SpecialWeaponBonusGrabbed");
 		World.Run(0.04f);
 		Assert.Equal(1f, weapon.GetRechargePercentage());
+		Assert.NotEmpty(World.Playing("weapon_reload"));
+		Assert.NotEmpty(World.Playing("weapon_ready"));
 		weapon.IsPlayerAiEnabled(true);
 		World.Key("X");
 		Assert.Null(GameObject.Find("energyWave(Clone)"));
@@ -192,7 +194,17 @@ public class RaceRulesTests
 		car.SendMessage("EnableWeapon");
 		World.Key("X");
 		Assert.NotNull(GameObject.Find("energyWave(Clone)"));
+		Assert.NotEmpty(World.Playing("weapon"));
 		Assert.Equal(0f, weapon.GetRechargePercentage(), 2);
+		// The wave rides with the car and grows on the ground plane.
+		Transform wave = GameObject.Find("energyWave(Clone)").transform;
+		World.Run(0.5f);
+		Assert.True(Vector3.Distance(wave.position, car.transform.position) < 2f);
+		World.Run(0.5f);
+		Assert.InRange(wave.localScale.x, 3f, 3.6f);
+		Assert.Equal(1f, wave.localScale.y);
+		World.Run(0.6f);
+		Assert.Null(GameObject.Find("energyWave(Clone)"));
 		// A locked reload keeps it empty.
 		car.SendMessage("LockWeaponReload");
 		charge = weapon.GetRechargePercentage();

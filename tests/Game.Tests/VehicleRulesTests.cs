@@ -259,4 +259,47 @@ public class VehicleRulesTests
 		Assert.Same(farFront, sensor.GetNearestNeighbour(VehicleAISensor.Region.FRONT));
 		World.NoErrors();
 	}
+
+	/// <summary>Puts the car beside the right wall of the first straight and pushes it in.</summary>
+	static void Shove(TrafficCar car)
+	{
+		Vector3 at = car.transform.position;
+		car.rigidbody.position = car.transform.position = new Vector3(12.3f, at.y, at.z);
+		car.rigidbody.velocity += Vector3.right * 10f;
+		World.Run(0.4f);
+	}
+
+	[Fact]
+	public void TrafficTakesWallDamageOnlyRightAfterThePlayer()
+	{
+		World.Start();
+		World.NewGameToRace();
+		List<TrafficCar> pool = World.ClearTraffic();
+		World.Teleport(300f, -0.75f, 0f);
+		TrafficCar car = World.SpawnTraffic(pool[0], 3, 330f, 60f);
+		Health health = car.GetComponent<Health>();
+		Hits hits = car.gameObject.AddComponent<Hits>();
+		World.Run(1.2f);
+		Shove(car);
+		int before = hits.intensities.Count;
+		Assert.True(before > 0);
+		Assert.Equal(100f, health.Energy);
+		// Touched by the player, it takes twice the wall's hit for 2 s.
+		VehicleCollisionsManager.VehicleCollisionHit touch = new VehicleCollisionsManager.VehicleCollisionHit();
+		touch.go = World.Car;
+		car.SendMessage("OnHitWithDamage", touch);
+		Shove(car);
+		float walls = 0f;
+		for (int i = before + 1; i < hits.intensities.Count; i++)
+			walls += hits.intensities[i];
+		Assert.True(walls > 0f, string.Join(",", hits.intensities) + " energy " + health.Energy + " at " + car.transform.position);
+		Assert.Equal(2f * walls, 100f - health.Energy, 2);
+		float energy = health.Energy;
+		before = hits.intensities.Count;
+		World.Run(2f);
+		Shove(car);
+		Assert.True(hits.intensities.Count > before, string.Join(",", hits.intensities) + " energy " + health.Energy + " at " + car.transform.position + " active " + car.gameObject.active);
+		Assert.Equal(energy, health.Energy);
+		World.NoErrors();
+	}
 }
