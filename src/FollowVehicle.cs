@@ -15,6 +15,8 @@ public class FollowVehicle : MonoBehaviour
 	/// <summary>How fast the camera closes in on its place (per second).</summary>
 	public float smoothness = 8.0f;
 	public float fieldOfView = 50.0f;
+	/// <summary>How fast the view blends in from the previous camera state's (CameraInterpolator).</summary>
+	public float interpSpeed = 2.0f;
 	/// <summary>Crashes farther than this from the player get no close-up.</summary>
 	public float crashCamDistance = 30.0f;
 
@@ -78,7 +80,13 @@ public class FollowVehicle : MonoBehaviour
 			return;
 		if (camera != null)
 			camera.fieldOfView = fieldOfView;
+		Vector3 fromPosition = transform.position;
+		Quaternion fromRotation = transform.rotation;
 		Place(time, 1.0f);
+		// The camera comes from another state's view: the interpolator blends from it.
+		CameraInterpolator interpolator = GetComponent<CameraInterpolator>();
+		if (interpolator != null)
+			interpolator.StartInterpolation(fromPosition, fromRotation, interpSpeed);
 	}
 
 	public void OnFollowVehicleExec(FiniteStateMachine.FSMObject self, float time)

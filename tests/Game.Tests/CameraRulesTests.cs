@@ -20,6 +20,7 @@ public class CameraRulesTests
 		for (int i = 0; i < places.Length; i++)
 		{
 			Assert.True(World.RunUntil(() => GameCamera.Instance.State == (int)GameCamera.States.FollowVehicle, 3f));
+			World.Run(0.6f);
 			crashed.transform.position = car.TransformPoint(places[i]);
 			follow.OnCrash(crashed, World.Now);
 			Assert.Equal((int)GameCamera.States.SpecialCrashCam, GameCamera.Instance.State);

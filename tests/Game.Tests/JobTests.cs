@@ -592,6 +592,7 @@ public class JobTests
 		World.Run(0.1f);
 		Assert.Equal((int)GameCamera.States.SpecialCrashCam, GameCamera.Instance.State);
 		Assert.True(World.RunUntil(() => GameCamera.Instance.State == (int)GameCamera.States.FollowVehicle, 10f));
+		Assert.True(car.InverseTransformPoint(camera.transform.position).z > -3f, "the interpolator starts from the close-up");
 
 		// The end of the level frames the car from its right side.
 		World.Player<Health>().ApplyDamage(1000f);
