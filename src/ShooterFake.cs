@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A police gunner's gun: while enabled and ShootEnabled, a shot every shotInterval seconds that sends
-/// "Shooted" to the target (sparkles, ricochet sound) and takes damagePerShot from its Health.
+/// A police gunner's gun: while enabled and ShootEnabled, a shot every shotInterval seconds: the gun's
+/// muzzle flashes, the target gets "Shooted" (sparkles, ricochet sound) and loses damagePerShot energy.
 /// </summary>
 public class ShooterFake : MonoBehaviour
 {
@@ -25,11 +25,10 @@ public class ShooterFake : MonoBehaviour
 		if (lastShotTime >= 0.0f && time - lastShotTime < shotInterval)
 			return;
 		lastShotTime = time;
+		Muzzle muzzle = GetComponentInChildren<Muzzle>();
+		if (muzzle != null)
+			muzzle.startMuzzle(time);
 		targetRef.SendMessage("Shooted", SendMessageOptions.DontRequireReceiver);
-		Health health = targetRef.GetComponent<Health>();
-		if (null == health)
-			health = targetRef.GetComponentInChildren<Health>();
-		if (health != null)
-			health.ApplyDamage(damagePerShot);
+		targetRef.GetComponent<Health>().ApplyDamage(damagePerShot);
 	}
 }

@@ -413,7 +413,7 @@ public class JobTests
 				{
 					counts[(int)police.policeType]++;
 					ShooterFake gun = police.GetComponentInChildren<ShooterFake>();
-					shooting |= gun != null && gun.ShootEnabled && gun.TargetRef == World.Car;
+					shooting |= gun != null && gun.ShootEnabled && gun.TargetRef == World.Car && gun.GetComponentInChildren<Muzzle>().renderer.material.GetColor("_TintColor").a > 0.5f;
 					chased |= Vector3.Distance(police.transform.position, World.Car.transform.position) < 8f && World.Player<VehiclePhysics>().Speed > 100f;
 				}
 				overLimit |= System.Array.Exists(counts, n => n > 1);
@@ -437,7 +437,7 @@ public class JobTests
 		Assert.True(log.IndexOf("SPAWN SHOOTER") > shooterStage && log.IndexOf("SPAWN KAMIKAZE") > kamikazeStage);
 		Assert.False(overLimit);
 		Assert.True(chased, "a police car kept up with the player");
-		Assert.True(shooting, "the shooter fired at the player");
+		Assert.True(shooting, "the shooter fired at the player, its muzzle flashing");
 		World.NoErrors();
 	}
 
