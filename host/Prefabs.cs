@@ -116,6 +116,9 @@ public static class Prefabs
 				Placeholders.Obj("truck_tank", chassis, new Vector3(0f, 0.3f, -0.2f));
 				go.AddComponent<TrafficTruck>();
 			}
+			// Traffic holds its target speed (cruise control), so a car that catches a slower one matches it.
+			go.GetComponent<VehicleAIBase>().cruiseGain = 2.5f;
+			go.GetComponent<VehicleAIBase>().speedGain = 1.0f;
 			TrafficCar car = go.AddComponent<TrafficCar>();
 			car.explSource = Explosion;
 			return go;

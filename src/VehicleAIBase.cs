@@ -3,7 +3,10 @@ using UnityEngine;
 /// <summary>
 /// Drives the VehiclePhysicsSimple of its object toward targetPosition at targetSpeed (m/s) while
 /// enabled: steers onto the point (pure pursuit), throttles by the speed error and brakes when over the
-/// target speed (fully when forceBrake). Its owner (TrafficCar, PoliceAI) sets the targets each frame.
+/// target speed (fully when forceBrake). With cruiseGain above 0 it is a cruise control: within
+/// cruiseRange (m/s) of the target it also integrates the speed error into a held throttle, so the car
+/// settles on the target speed itself against drag and rolling resistance (traffic). Its owner
+/// (TrafficCar, PoliceAI) sets the targets each frame.
 /// Set up beside VehiclePhysicsSimple; sensor is the object's VehicleAISensor (added when missing).
 /// </summary>
 public class VehicleAIBase : MonoBehaviour
@@ -13,8 +16,11 @@ public class VehicleAIBase : MonoBehaviour
 	public bool forceBrake			= false;
 	public VehicleAISensor sensor;
 	public float speedGain			= 0.5f;
+	public float cruiseGain			= 0.0f;
+	public float cruiseRange		= 2.0f;
 
 	protected VehiclePhysicsSimple controller;
+	protected float cruiseThrottle	= 0.0f;
 
 	void Awake()
 	{
@@ -29,7 +35,7 @@ public class VehicleAIBase : MonoBehaviour
 	public void Reset()
 	{
 		forceBrake = false;
-		targetSpeed = 0.0f;
+		targetSpeed = cruiseThrottle = 0.0f;
 		targetPosition = transform.position + transform.forward * 10.0f;
 		if (controller != null)
 			controller.Throttle = controller.Steering = 0.0f;
@@ -47,7 +53,9 @@ public class VehicleAIBase : MonoBehaviour
 		if (null == controller)
 			return;
 		float speed = controller.CurrentSpeed;
-		float throttle = Mathf.Clamp((targetSpeed - speed) * speedGain, -1.0f, 1.0f);
+		if (Mathf.Abs(targetSpeed - speed) < cruiseRange)
+			cruiseThrottle = Mathf.Clamp(cruiseThrottle + (targetSpeed - speed) * cruiseGain * Time.fixedDeltaTime, -1.0f, 1.0f);
+		float throttle = Mathf.Clamp((targetSpeed - speed) * speedGain + cruiseThrottle, -1.0f, 1.0f);
 		if (forceBrake && speed > targetSpeed)
 			throttle = -1.0f;
 		if (targetSpeed <= 0.5f && speed < 1.0f)

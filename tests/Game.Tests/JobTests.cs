@@ -594,7 +594,9 @@ public class JobTests
 		Assert.True(World.RunUntil(() => GameCamera.Instance.State == (int)GameCamera.States.FollowVehicle, 10f));
 		Assert.True(car.InverseTransformPoint(camera.transform.position).z > -3f, "the interpolator starts from the close-up");
 
-		// The end of the level frames the car from its right side.
+		// The end of the level frames the car from its right side (no traffic left to crash near it and
+		// take the camera to the close-up meanwhile).
+		World.ClearTraffic();
 		World.Player<Health>().ApplyDamage(1000f);
 		World.Run(4.5f);
 		Vector3 forward = car.forward;

@@ -90,19 +90,29 @@ public class RaceRulesTests
 	}
 
 	[Fact]
-	public void FasterTrafficFollowsASlowerCarInItsLane()
+	public void FasterTrafficFollowsASlowerCarAndPassesOnceTheNextLaneIsFree()
 	{
 		World.Start();
 		World.NewGameToRace();
 		List<TrafficCar> pool = World.ClearTraffic();
+		TrafficManager.Instance.trackPosRangeMax = 1000f;
 		World.Teleport(300f, -0.75f, 0f);
+		// The outer lane: a 90 km/h car with a 150 km/h one behind it, and the lane beside that one taken.
 		TrafficCar front = World.SpawnTraffic(pool[0], 3, 420f, 90f), rear = World.SpawnTraffic(pool[1], 3, 380f, 150f);
-		World.Run(3.5f);
+		TrafficCar beside = World.SpawnTraffic(pool[3], 2, 373f, 90f);
+		World.Run(6f);
 		float frontSpeed = front.GetComponent<VehiclePhysicsSimple>().CurrentSpeed, rearSpeed = rear.GetComponent<VehiclePhysicsSimple>().CurrentSpeed;
-		Assert.Equal(90f * VehicleUtils.ToMetersPerSecs, frontSpeed, 0);
-		Assert.InRange(rearSpeed, frontSpeed - 1f, frontSpeed + 0.5f);
+		Assert.Equal(90f * VehicleUtils.ToMetersPerSecs, frontSpeed, 3);
+		Assert.Equal(frontSpeed, rearSpeed, 4);
 		Assert.True(front.TrackPosition - rear.TrackPosition > 8f);
-		Assert.InRange(rear.GetComponent<VehicleTrackData>().Trasversal, 0.7f, 0.8f);
+		Assert.InRange(rear.trackData.Trasversal, 0.7f, 0.8f);
+		Assert.DoesNotContain("canSurpass 2", World.Log);
+		// The lane beside comes free: it pulls out and goes past.
+		beside.used = false;
+		beside.gameObject.SetActiveRecursively(false);
+		Assert.True(World.RunUntil(() => rear.TrackPosition > front.TrackPosition + 5f, 8f));
+		Assert.Contains("canSurpass 2", World.Log);
+		Assert.InRange(rear.trackData.Trasversal, 0.2f, 0.3f);
 		Assert.Equal(100f, rear.GetComponent<Health>().Energy);
 		World.NoErrors();
 	}
