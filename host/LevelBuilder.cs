@@ -132,6 +132,7 @@ public static class LevelBuilder
 		GameObject body = Placeholders.Box("body", car.transform, new Vector3(0f, 0.7f, 0f), box.size, Prefabs.Body);
 		BurnedMat burned = car.AddComponent<BurnedMat>();
 		burned.chassis = body.transform;
+		burned.defaultMaterial = Prefabs.Body;
 		burned.burnedMaterial = Placeholders.Mat("Damaged", "burned");
 		ShotSparkles sparkles = car.AddComponent<ShotSparkles>();
 		sparkles.placements = new GameObject[] { body };

@@ -9,7 +9,7 @@ public static class Prefabs
 {
 	public static GameObject Explosion, Smoke, WheelSmoke, Sparkles, Missile, Bullseye, EnergyWave;
 	public static ParticleSystem Debris;
-	/// <summary>The traffic pool: one car per entry (TrafficManager clones each entry once).</summary>
+	/// <summary>The traffic pool: one car per entry (carsCount is their number, so TrafficManager clones each entry once).</summary>
 	public static TrafficCar[] Traffic;
 	public static PoliceAI[] Police;
 	public static Material Body, Glass, Particle;
@@ -157,7 +157,7 @@ public static class Prefabs
 		}).GetComponent<PoliceAI>();
 	}
 
-	/// <summary>The police stages: more and harder cars as the player gets on (the last entry is never applied).</summary>
+	/// <summary>The police stages: more and harder cars as the player gets on (the last, at the road's end, is never reached).</summary>
 	public static PoliceManager.SpawnSetup[] PoliceStages()
 	{
 		List<PoliceManager.SpawnSetup> stages = new List<PoliceManager.SpawnSetup>();

@@ -26,6 +26,7 @@ public class AnimEvents : MonoBehaviour {
 			if(col.name == name) {
 				Debug.Log ("found");
 				col.gameObject.active = true;
+				col.enabled = true;
 				}
 		}		
 	}

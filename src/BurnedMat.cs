@@ -29,6 +29,7 @@ public class BurnedMat : MonoBehaviour {
 	public void Resurrect()
 	{
 		diedTimer =-1;
+		chassis.renderer.material = defaultMaterial;
 	}
 
 	void Update()

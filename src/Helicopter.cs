@@ -377,7 +377,7 @@ public class Helicopter : MonoBehaviour
 				shootData.Acc = 2.5f;
 				shootData.SetInitialVel(Vector3.down * 2.5f);
 				
-				if (missileLauncherId == missileLauncher.Length )
+				if (++missileLauncherId == missileLauncher.Length )
 				{
 					missileLauncherId = 0;
 				}

@@ -58,13 +58,13 @@ public class InitialSequenceCam : MonoBehaviour
     }
     
     /// <summary>
-    /// Swaps each slot with itself, so the order stays 0, 1, 2, ... and shots play in list order.
+    /// Swaps each slot with a random slot from itself to the end, so shots play in a random order.
     /// </summary>
     private void ShuffleIndices()
     {
         for(int i = 0; i < animationData.Count - 1; i++)
         {
-            int randomIndex = i;
+            int randomIndex = Random.Range(i, animationData.Count);
             SwapAnimationIndices(i, randomIndex);
         }
     }

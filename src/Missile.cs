@@ -119,7 +119,7 @@ public class Missile : MonoBehaviour
 		mesh.enabled = false;
 		
 		gameObject.GetComponent<ParticleSystem>().Stop();
-		Destroy(gameObject);
+		collider.enabled = false;
 		
 		if(audio !=null)
 		{

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The ground mark under a falling missile: follows it on x/z, sits on the ground below it, and is
-/// removed when the missile is gone.
+/// removed when the missile is gone or has exploded.
 /// </summary>
 public class OTR_BombTarget : MonoBehaviour
 {
@@ -13,7 +13,7 @@ public class OTR_BombTarget : MonoBehaviour
 
 	void LateUpdate()
 	{
-		if (null == Missile || !Missile.active)
+		if (null == Missile || !Missile.active || !Missile.renderer.enabled)
 		{
 			Destroy(gameObject);
 			return;

@@ -401,7 +401,7 @@ public class OTR_GameManager : MonoBehaviour
 			}
 			else
 			{
-				interfaces.SendMessage("CreateFlyier", new OTR_Interface.FlyiersOptions(OTR_Interface.FlyiersOptions.FlyierType.BadEnd, "{you_win}", 341, 115));
+				interfaces.SendMessage("CreateFlyier", new OTR_Interface.FlyiersOptions(OTR_Interface.FlyiersOptions.FlyierType.GoodEnd, "{you_win}", 341, 115));
 			}
 		}
 		// Maps the outcome to an end state only once. After that, gameState stays EndGood or
@@ -483,7 +483,7 @@ public class OTR_GameManager : MonoBehaviour
 		interfaces.SendMessage("HideShowIngame", false);
 		// Puts the car at (0, 0, 45) facing identity with no spin for the final scene.
 		playerRef.rigidbody.transform.position = new Vector3(0f, 0f, 45f);
-		playerRef.rigidbody.transform.rotation = default(Quaternion);
+		playerRef.rigidbody.transform.rotation = Quaternion.identity;
 		playerRef.rigidbody.angularVelocity = default(Vector3);
 		playerRef.GetComponent<VehiclePhysics>().DynamicStart = 100f;
 		playerRef.GetComponent<VehiclePhysics>().EngineTorqueCoeff = 0.275f;

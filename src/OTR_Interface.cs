@@ -1240,7 +1240,7 @@ public class OTR_Interface : FiniteStateMachine
 		btMoreGames.mouseChildrenEnabled = true;
 		localizationUtils.AddTranslationButton(btPlaySP, "{sp_play}", LocalizedButton.ButtonType.big, LocalizedButton.Alignment.center, true, false);
 		localizationUtils.AddTranslationButton(btContinueSP, "{sp_continue}", LocalizedButton.ButtonType.small, LocalizedButton.Alignment.center, true, false);
-		btContinueSP.visible = playerData.GetCurrentLevel() >= 1;
+		btContinueSP.visible = playerData.GetCurrentLevel() >= 1 && playerData.GetCurrentLevel() < LevelsCount;
 		btHighscore.visible = true;
 		mcNorronorLogo = mcStartpage.getChildByName<MovieClip>("mcNorronor");
 		if (!mcNorronorLogo.hasEventListener(MouseEvent.CLICK))
@@ -1816,7 +1816,7 @@ public class OTR_Interface : FiniteStateMachine
 		localizationUtils.AddTranslationText(textField, "{wrong_way}");
 		movieClip.name = "wrongWayFlyier";
 		movieClip.x = (float)Screen.width * 0.5f;
-		movieClip.y = (float)Screen.width * 0.3f;
+		movieClip.y = (float)Screen.height * 0.3f;
 		flyiersList.Add(movieClip);
 		stage.addChild(movieClip);
 		wrongWayMc = movieClip;
@@ -2195,6 +2195,7 @@ public class OTR_Interface : FiniteStateMachine
 			}
 		}
 		flyiersList.Clear();
+		wrongWayActive = false;
 		stage.removeChild(mcIngame);
 		stage.removeChild(mcCredits);
 	}

@@ -48,9 +48,7 @@ public class OTR_PhysicSimpleWheelPlacer : MonoBehaviour
 			totalGroundCarDistance+= wheelRay.GetGroundDistance(wheelRayIndices[i]);		
 		}
 		
-		// Divides by a fixed 2 and not by the index count, so it is an average only when exactly
-		// two rays are listed.
-		totalGroundCarDistance /= 2;
+		totalGroundCarDistance /= wheelRayIndices.Length;
 		
 		// Example: rest 0.5, distance 0.1, radius 0.35 gives 0.75, the yMax limit; x is forced to
 		// 0 every frame.

@@ -33,8 +33,7 @@ public class OTR_SpecialWeaponWave : MonoBehaviour
 	
 	private void Awake()
 	{
-		// For example, 5 / 1.5 gives about 3.33, which is used as the growth factor applied to
-		// lifeTime squared.
+		// For example, 5 / 1.5 gives about 3.33 a second, so the scale reaches 5 at 1.5 seconds.
 		expansionSpeed = maxExpansionScale / maxLifeTime;
 		
 		if (hasTextureShifting)
@@ -96,10 +95,9 @@ public class OTR_SpecialWeaponWave : MonoBehaviour
 	
 	private void Expand()
 	{
-		// Growth is quadratic; at 1.5 seconds the value reaches about 7.5, not maxExpansionScale.
-		float yScale = START_SCALE  + expansionSpeed * lifeTime * lifeTime;
+		float yScale = START_SCALE  + expansionSpeed * lifeTime;
 		// Only the middle (Y) component is clamped at MAX_Y_SCALE, despite the variable names.
-		float xzScale =  Mathf.Clamp(START_SCALE  + expansionSpeed * lifeTime * lifeTime, 0, MAX_Y_SCALE);
+		float xzScale =  Mathf.Clamp(START_SCALE  + expansionSpeed * lifeTime, 0, MAX_Y_SCALE);
 		transform.localScale = new Vector3(yScale, xzScale, yScale); 
 	}
 	

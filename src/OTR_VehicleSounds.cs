@@ -161,7 +161,7 @@ public class OTR_VehicleSounds : MonoBehaviour {
             if(collision.collider.gameObject.name.StartsWith("ramp")) {
                 return;
             }
-            if(Mathf.Abs(Vector3.Dot(collision.relativeVelocity, new Vector3(0,1,0))) < 0.6f) {
+            if(Mathf.Abs(Vector3.Dot(collision.relativeVelocity.normalized, new Vector3(0,1,0))) < 0.6f) {
                 this.PlayCollisionSound(collision.relativeVelocity.magnitude, UnityEngine.Random.Range(0, impactClips.Length));
             }
             
@@ -183,7 +183,7 @@ public class OTR_VehicleSounds : MonoBehaviour {
         outOfTrackSource.Stop();
         nitroLoopSource.Stop();
         foreach (var source in sources) {
-            source.Stop();
+            source.volume = 0;
         }
         // add the engine
         for (int i = 0; i < engineSoundDatas.Count; i++) {
@@ -193,11 +193,10 @@ public class OTR_VehicleSounds : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clearing initialized makes Update call Init again on the next frame.
+    /// Lowers engine and tyre volume for the final scene; the sources built by Init keep playing.
     /// </summary>
     void FinalSceneStarted()
     {
-        initialized = false;
         engineVolumeCoeff = 0.4f;
     }
 

@@ -28,8 +28,8 @@ public class OTR_WheelGraphics : MonoBehaviour {
     protected GameObject smokeParticle;
 
     public void ResetParticles() {
-        if (null != smokeParticleSystems) {
-            ParticleSystem particleSystem = smokeParticleSystems.GetComponent<ParticleSystem>();
+        if (null != smokeParticle) {
+            ParticleSystem particleSystem = smokeParticle.GetComponent<ParticleSystem>();
             if (particleSystem.isPlaying) {
                 particleSystem.Stop();
             }

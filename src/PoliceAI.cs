@@ -280,8 +280,7 @@ public class PoliceAI : UnityEngine.MonoBehaviour {
             return;
         }
         float num1 = 1.25f;
-        // Uses the fixed timestep even though this runs in Update.
-        float deltaTime = UnityEngine.Time.fixedDeltaTime;
+        float deltaTime = UnityEngine.Time.deltaTime;
         bool flag1 = false;
         bool flag2 = false;
         UnityEngine.Vector3 forward1 = this.transform.forward;
@@ -343,10 +342,9 @@ public class PoliceAI : UnityEngine.MonoBehaviour {
                         else
                             this.vehPhysicsSimple.Throttle = this.trackData.Trasversal - this.kamikazeTrasv > 0.0f ? -1f : 1f;
                         this.vehPhysicsSimple.Steering = UnityEngine.Vector3.Dot(forward2, (UnityEngine.Vector3) this.trackData.TokenTangent) > 0.0f ? UnityEngine.Mathf.Sign(this.vehPhysicsSimple.Throttle) : -UnityEngine.Mathf.Sign(this.vehPhysicsSimple.Throttle);
-                        // Extra traction grows with the lateral gap and saturates at a gap of
-                        // 0.25, since 0.25 × 4 = 1. Only a gap where kamikazeTrasv exceeds the
-                        // current Trasversal gives a value above zero.
-                        float num6 = UnityEngine.Mathf.Clamp((this.kamikazeTrasv - this.trackData.Trasversal) * 4.0f, 0.0f, 1f);
+                        // Extra traction grows with the lateral gap on either side and saturates
+                        // at a gap of 0.25, since 0.25 × 4 = 1.
+                        float num6 = UnityEngine.Mathf.Clamp(UnityEngine.Mathf.Abs(this.kamikazeTrasv - this.trackData.Trasversal) * 4.0f, 0.0f, 1f);
                         float num7 = UnityEngine.Vector3.Dot(this.rigidbody.velocity, forward2);
                         // If the car is already moving in the direction the throttle pushes, the
                         // traction boost drops to 1%. Example: at num6 = 1 the traction is 250

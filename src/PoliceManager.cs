@@ -320,10 +320,8 @@ public class PoliceManager : MonoBehaviour
                 float currTrackPos = playerTrackData.TrackPosition;
                 float perc = currTrackPos / trackLength;
                 
-                // The final entry's trackPositionPerc is never read and its limits never applied,
-                // since the index stops one short of it; at most one stage advances per spawn
-                // tick.
-                if (spawnSetupDataIdx < spawnSetupData.Length-1)
+                // At most one stage advances per spawn tick.
+                if (spawnSetupDataIdx < spawnSetupData.Length)
                 {
                     if (spawnSetupData[spawnSetupDataIdx].trackPositionPerc < perc)
                     {

@@ -515,7 +515,7 @@ public class TrafficCar : MonoBehaviour
 					var otherTraffic = collider.gameObject.GetComponent<TrafficCar>();
 					
 					var otherPlayer = collider.gameObject.GetComponent<VehiclePhysicsSimple>();
-					if(otherPlayer!=null) 
+					if(otherPlayer!=null && otherTraffic==null) 
 					{
 						found=false;	
 						break;

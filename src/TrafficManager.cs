@@ -45,11 +45,12 @@ public class TrafficManager : MonoBehaviour
 		TrackBranch branch = new TrackBranch();
 	 	branch.startLength = trackPos;
 		
-		// BinarySearch returns the complement of the insertion index when there is no exact match.
-		// The step back by one picks the branch that starts at or before trackPos, which relies on
-		// the list being sorted in InitTrafficBranches.
+		// BinarySearch returns the complement of the insertion index when there is no exact match,
+		// and an exact match is counted one past itself. The step back by one then picks the branch
+		// that starts at or before trackPos, which relies on the list being sorted in
+		// InitTrafficBranches.
 		int index = trafficBranches.BinarySearch(branch);
-		index = index < 0 ? ~index : index;
+		index = index < 0 ? ~index : index + 1;
 		index = Mathf.Clamp(index - 1, 0, trafficBranches.Count - 1);
 		
 		TrackBranch trafficBranch = trafficBranches[index];
@@ -159,9 +160,8 @@ public class TrafficManager : MonoBehaviour
 		// create car pool
 		int count = carPrefabs.Length;
         Asserts.Assert(count > 0);
-		// The pool holds exactly one car per prefab, so the number of active cars can never exceed
-		// carPrefabs.Length, whatever carsCount is.
-		for (int i = 0; i < count; i++)
+		// The pool holds carsCount cars, taking the prefabs in turn.
+		for (int i = 0; i < carsCount; i++)
 		{
 			GameObject prefab = carPrefabs[i % count].gameObject;
 			

@@ -38,8 +38,8 @@ public class TrapTrigger : MonoBehaviour {
 	void OnTriggerEnter(Collider other)
 	{
 		
-		// Ignored while the player is AI-driven and outside the Race state.
-		if(_aiEnabled)
+		// Ignored while disabled, while the player is AI-driven and outside the Race state.
+		if(_aiEnabled || !enabled)
 			return;
 		if(gameManager.GameState != OTR_GameManager.GameStates.Race)
 		{

@@ -108,9 +108,13 @@ public class VehicleCollisionsManager : MonoBehaviour {
 						coefGo0 = 1.0f;
 					}else if(dirCheckGo1 < 0.0f){ // si ha pegau contra la direccion ;)
 						coefGo1 = 1.0f;
+					}else if(dirCheckGo0 + dirCheckGo1 == 0.0f){
+						// Neither car drove into the other: they share the hit.
+						coefGo0 = 0.5f;
+						coefGo1 = 0.5f;
 					}else{
 						// The car pushing less takes more: with sums 3 and 1, car 0 gets 0.25 and
-						// car 1 gets 0.75. If both sums are 0, the division gives NaN.
+						// car 1 gets 0.75.
 						coefGo0 = Mathf.Clamp(1.0f - dirCheckGo0 / (dirCheckGo0 + dirCheckGo1),0.0f,1.0f);
 						coefGo1 = Mathf.Clamp(1.0f - dirCheckGo1 / (dirCheckGo0 + dirCheckGo1),0.0f,1.0f);
 		
@@ -147,10 +151,10 @@ public class VehicleCollisionsManager : MonoBehaviour {
 	
 	public void OnCollision(GameObject go, Collision collision){
 		
-		// Both name orders are checked so A hitting B and B hitting A in the same frame count
-		// once; vehicles sharing names also collide in the key.
-		string key = go.name + collision.gameObject.name;
-		string key2 = collision.gameObject.name + go.name;
+		// Both orders are checked so A hitting B and B hitting A in the same frame count once;
+		// instance ids keep apart vehicles that share a name.
+		string key = go.GetInstanceID() + "_" + collision.gameObject.GetInstanceID();
+		string key2 = collision.gameObject.GetInstanceID() + "_" + go.GetInstanceID();
 		
 		if(collisions.ContainsKey(key) || collisions.ContainsKey(key2)){
 			return;

@@ -103,6 +103,14 @@ public class InterfaceRulesTests
 		World.Car.rigidbody.rotation = car.rotation = Quaternion.LookRotation(-car.forward);
 		World.Run(0.1f);
 		Assert.DoesNotContain("Wrong way!", World.Screen);
+		// Quitting while the warning shows takes it away with the level's page: the next level starts without it.
+		World.Car.rigidbody.rotation = car.rotation = Quaternion.LookRotation(-car.forward);
+		World.Run(0.1f);
+		World.Click("btPause");
+		World.Click("btQuit");
+		World.Click("btYes");
+		Assert.True(World.RunUntil(() => World.Page == "StartPage", 3f));
+		Assert.False((bool)typeof(OTR_Interface).GetField("wrongWayActive", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameHost.Interface));
 		World.NoErrors();
 	}
 

@@ -419,8 +419,8 @@ public class JobTests
 				overLimit |= System.Array.Exists(counts, n => n > 1);
 				return World.Game.GameState != OTR_GameManager.GameStates.Race || World.TrackPos > end;
 			}, 60f);
-			return World.TrackPos > end;
-		}, "reached the last police stage");
+			return World.TrackPos > end && shooting;
+		}, "reached the last police stage, a shooter having fired");
 		string log = World.Logged;
 		int at = -1, shooterStage = -1, kamikazeStage = -1;
 		for (int i = 0; i < stages.Length - 1; i++)
@@ -572,7 +572,9 @@ public class JobTests
 			fovs[shot] = camera.fieldOfView;
 			World.Run(5f);
 		}
-		Assert.Equal(new float[] { 45f, 40f, 50f }, fovs);
+		// Each of the three intro shots plays once, in a shuffled order.
+		System.Array.Sort(fovs);
+		Assert.Equal(new float[] { 40f, 45f, 50f }, fovs);
 		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 5f));
 		World.Run(1f);
 		Assert.Equal((int)GameCamera.States.FollowVehicle, GameCamera.Instance.State);
@@ -635,6 +637,15 @@ public class JobTests
 		World.Run(0.1f);
 		Assert.Single(System.Array.FindAll(World.Active<AudioSource>(), a => a.isPlaying && !a.mute && a.loop && a.clip.name.EndsWith("music")));
 		Assert.True(engine.isPlaying && !engine.mute, "the engine is heard again");
+		// Reset sounds leave the tyre slide loops running, silent until the tyres slide.
+		World.Car.SendMessage("ResetSounds");
+		World.Run(0.1f);
+		Assert.Equal(4, System.Array.FindAll(World.Playing("slide0"), a => a.transform.parent == World.Car.transform).Length);
+		// A crash side-on into the wall, falling a little as it hits, is heard.
+		World.Run(1f);
+		World.Teleport(300f, 1.6f, 0f);
+		World.Car.rigidbody.velocity = World.Car.transform.right * 12f + Vector3.down * 2f;
+		Assert.True(World.RunUntil(() => World.Playing("impact0").Length + World.Playing("impact1").Length + World.Playing("impact2").Length > 0, 0.3f));
 		World.NoErrors();
 	}
 
@@ -650,10 +661,12 @@ public class JobTests
 		}, "finished level 10", prefs, "btContinueSP");
 		Assert.Equal("level_10", Application.loadedLevelName);
 		Assert.Contains("You got away!", World.Screen);
+		int sounds = World.Car.GetComponentsInChildren<AudioSource>().Length;
 		Assert.True(World.RunUntil(() => World.Log.Contains("StartFinalScene - OTR_GameManager"), 6f));
 		Vector3 carAt = World.Car.transform.position;
 		Assert.True(Mathf.Abs(carAt.x) < 1f && Mathf.Abs(carAt.z - 45f) < 5f, "the car starts the final scene at (0, 0, 45): " + carAt);
 		World.Run(1.5f);
+		Assert.Equal(sounds, World.Car.GetComponentsInChildren<AudioSource>().Length);
 		Assert.Contains("mcTitleCrawlClass", World.Screen);
 		Assert.NotEmpty(World.Playing("credit_music"));
 		World.Key("Space");
@@ -667,6 +680,11 @@ public class JobTests
 		Assert.Equal(0, PlayerPrefs.GetInt("cl", -1));
 		World.Click("btPlayAgain");
 		Assert.Equal("StartPage", World.Page);
+		Assert.DoesNotContain("btContinueSP", World.Screen);
+		// Left at the last level's reward page (all ten levels saved as done), the next start has no level to continue.
+		System.IO.File.WriteAllText(System.IO.Path.Combine(prefs, "prefs.txt"), "cl=10\ntutorialShown=1\n");
+		World.Start(prefs: prefs);
+		World.Run(1f);
 		Assert.DoesNotContain("btContinueSP", World.Screen);
 		World.NoErrors();
 	}
@@ -686,8 +704,8 @@ public class JobTests
 					muzzle = Mathf.Max(muzzle, m.renderer.material.GetColor("_TintColor").a);
 				dust |= System.Array.TrueForAll(dusts, p => p.isPlaying);
 				return World.Game.GameState != OTR_GameManager.GameStates.Race || World.TrackPos > 1500f && GameCamera.Instance.State == (int)GameCamera.States.FollowVehicle;
-			}, 40f, 0.75f) && World.Game.GameState == OTR_GameManager.GameStates.Race && World.Player<OTR_SpecialWeaponTrigger>().GetRechargePercentage() == 1f;
-		}, "passed the trap with the weapon charged");
+			}, 40f, 0.75f) && World.Game.GameState == OTR_GameManager.GameStates.Race && World.Player<OTR_SpecialWeaponTrigger>().GetRechargePercentage() == 1f && World.Player<VehiclePhysics>().Speed > 100f;
+		}, "passed the trap with the weapon charged, driving on");
 		Assert.True(muzzle > 0.5f, "the muzzle flashes: " + muzzle);
 		Assert.True(dust, "the trap's animation event plays its dust");
 
@@ -712,6 +730,13 @@ public class JobTests
 		World.Car.rigidbody.velocity += World.Car.transform.right * 6f;
 		World.Run(0.06f);
 		Assert.True(System.Array.Exists(World.Car.GetComponentsInChildren<ParticleSystem>(), p => p.name == "wheel_smoke(Clone)" && p.isPlaying));
+
+		// An animation event switches a collider off, a later one on again.
+		AnimEvents events = new GameObject("events").AddComponent<AnimEvents>();
+		events.colliders = new Collider[] { new GameObject("door").AddComponent<BoxCollider>() };
+		events.DisableCollider("door");
+		events.EnableCollider("door");
+		Assert.True(events.colliders[0].enabled);
 		World.NoErrors();
 	}
 

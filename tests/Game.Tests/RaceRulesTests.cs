@@ -70,6 +70,17 @@ public class RaceRulesTests
 		for (int i = 1; i < lanes.Count; i++)
 			Assert.Equal(0.5f, Mathf.Repeat(lanes[i] - lanes[i - 1], 2f), 1);
 
+		// A pool asked for more cars than there are prefabs takes the prefabs in turn.
+		World.Start();
+		World.Run(0.5f);
+		World.Click("btPlaySP");
+		World.Run(1f);
+		World.Key("Space");
+		Assert.True(World.RunUntil(() => TrafficManager.Instance != null, 5f));
+		TrafficManager.Instance.carsCount = Prefabs.Traffic.Length + 2;
+		Assert.True(World.RunUntil(() => World.Game.GameState == OTR_GameManager.GameStates.Race, 30f));
+		Assert.Equal(Prefabs.Traffic.Length + 2, World.ClearTraffic().Count);
+
 		// Cars left out of the window around the player are recycled once they have lived 3 s, not before.
 		World.Start();
 		World.NewGameToRace();
@@ -124,7 +135,7 @@ public class RaceRulesTests
 		World.NewGameToRace();
 		PoliceManager.SpawnSetup[] stages = PoliceManager.Instance.spawnSetupData;
 		float length = RacingManager.Instance.track.Length;
-		// Stages advance one per spawn tick, however far the player jumps, and the last entry's limits never apply.
+		// Stages advance one per spawn tick, however far the player jumps; the last, at the road's end, is never reached.
 		World.Teleport(length * stages[stages.Length - 2].trackPositionPerc + 20f, 0.75f, 50f);
 		World.Run(0.05f);
 		int count = World.Log.FindAll(l => l.StartsWith("*-*-*-**-**-* ")).Count;
@@ -148,6 +159,37 @@ public class RaceRulesTests
 		World.Run(0.1f);
 		foreach (PoliceAI police in World.Active<PoliceAI>())
 			Assert.True(World.Now - police.spawnTime < PoliceManager.Instance.carMinLifeTime + 0.2f, police.name + " not retired");
+
+		// A setup of a single stage applies it once the player passes it.
+		World.Start();
+		World.NewGameToRace();
+		PoliceManager.SpawnSetup only = new PoliceManager.SpawnSetup();
+		only.trackPositionPerc = 0.1f;
+		only.base1 = 1;
+		PoliceManager.Instance.spawnSetupData = new PoliceManager.SpawnSetup[] { only };
+		World.Teleport(length * 0.15f, 0.75f, 50f);
+		World.Drive(() => World.Logged.Contains("SPAWN BASE1"), 3f);
+		Assert.Contains("*-*-*-**-**-* 1 maxBase1 1 maxBase2 0 maxShooter 0 maxKamikaze 0", World.Log);
+		Assert.Single(World.Active<PoliceAI>());
+		World.NoErrors();
+	}
+
+	[Fact]
+	public void KamikazeSlidesTowardAPlayerOnItsLowerSide()
+	{
+		World.Start();
+		World.NewGameToRace();
+		World.ClearTraffic();
+		typeof(PoliceManager).GetMethod("SpawnPolice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(PoliceManager.Instance, new object[] { PoliceManager.PoliceType.KAMIKAZE });
+		PoliceAI kamikaze = World.Active<PoliceAI>()[0];
+		VehicleTrackData track = kamikaze.GetComponent<VehicleTrackData>();
+		// Sideways across the road just ahead of the player, who is on its lower-trasversal side.
+		World.Teleport(track.TrackPosition - 12f, track.Trasversal - 0.5f, 0f);
+		World.Set(kamikaze, "kamikazeTime", World.Now);
+		World.Set(kamikaze, "kamikazeHandbrakeDone", true);
+		World.Set(kamikaze, "kamikazeTrasv", track.Trasversal - 0.3f);
+		World.Run(0.02f);
+		Assert.True(kamikaze.GetComponent<VehiclePhysicsSimple>().traction > 100f);
 		World.NoErrors();
 	}
 

@@ -66,6 +66,18 @@ public class VehicleRulesTests
 		hit = Car("w", new Vector3(10f, 1f, 4.5f), Vector3.zero);
 		EngineHost.Run(10);
 		Assert.Equal(35f, hit.intensities[0]);
+		// Two cars brushing side by side, neither driving into the other, share the hit.
+		Hits up = Car("up", new Vector3(30f, 1f, 0f), new Vector3(0f, 0f, 5f)), down = Car("down", new Vector3(31.9f, 1f, 0f), new Vector3(0f, 0f, -5f));
+		EngineHost.Run(3);
+		Assert.Equal(5f, up.intensities[0], 1);
+		Assert.Equal(5f, down.intensities[0], 1);
+		// Pairs of cars with the same names, colliding in the same frame, each take their hit.
+		Hits first = Car("x", new Vector3(50f, 1f, 0f), Vector3.zero), second = Car("x", new Vector3(70f, 1f, 0f), Vector3.zero);
+		Car("y", new Vector3(50f, 1f, -4.5f), new Vector3(0f, 0f, 10f));
+		Car("y", new Vector3(70f, 1f, -4.5f), new Vector3(0f, 0f, 10f));
+		EngineHost.Run(10);
+		Assert.Single(first.intensities);
+		Assert.Single(second.intensities);
 	}
 
 	[Fact]
