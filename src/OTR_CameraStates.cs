@@ -93,12 +93,12 @@ public class OTR_CameraStates : MonoBehaviour
 				zoomNoiseMap.Add(-a);
 				a = new Vector3(0f, 0f, 0f);
 			}
-			Vector3 vector = Random.onUnitSphere;
-			vector.z = 0f;
-			vector.Normalize();
-			vector = vector * Random.Range(0f, 100f) * 0.01f;
-			zoomNoiseMap.Add(vector);
-			a += vector;
+			Vector3 offset = Random.onUnitSphere;
+			offset.z = 0f;
+			offset.Normalize();
+			offset = offset * Random.Range(0f, 100f) * 0.01f;
+			zoomNoiseMap.Add(offset);
+			a += offset;
 		}
 		zoomNoiseMap.Add(-a);
 		zoomNoiseTime = 0f;
@@ -148,8 +148,8 @@ public class OTR_CameraStates : MonoBehaviour
 	/// </summary>
 	private Vector3 CubicInt(Vector3 a, Vector3 b, Vector3 c, Vector3 d, float t)
 	{
-		float num = 1f - t;
-		return a * MyCube(num) + b * 3f * num * num * t + c * 3f * t * t * num + d * MyCube(t);
+		float u = 1f - t;
+		return a * MyCube(u) + b * 3f * u * u * t + c * 3f * t * t * u + d * MyCube(t);
 	}
 
 	/// <summary>
@@ -243,11 +243,11 @@ public class OTR_CameraStates : MonoBehaviour
 			animation.Play("camera_anim_" + slideShowCameras[slideShowIdx]);
 		}
 		// Clicks inside the 149 x 36 pixel bottom-left corner do not count as a start click.
-		bool flag = Input.mousePosition.y < 36f && Input.mousePosition.x < 149f;
+		bool inCorner = Input.mousePosition.y < 36f && Input.mousePosition.x < 149f;
 		// A click starts play only after 0.2 s in this state, and never on level_1 or level_9.
 		// Space or the interface button works on every level.
-		bool flag2 = TimeManager.Instance.MasterSource.TotalTime - slideShowEnterTime > 0.2f && Application.loadedLevelName != "level_1" && Application.loadedLevelName != "level_9" && Input.GetMouseButtonDown(0) && !flag;
-		if (Input.GetKeyDown("space") || interfacePlayPressed || flag2)
+		bool clickToStart = TimeManager.Instance.MasterSource.TotalTime - slideShowEnterTime > 0.2f && Application.loadedLevelName != "level_1" && Application.loadedLevelName != "level_9" && Input.GetMouseButtonDown(0) && !inCorner;
+		if (Input.GetKeyDown("space") || interfacePlayPressed || clickToStart)
 		{
 			animation.Stop();
 			gameManager.SendMessage("StartGameplay");
@@ -281,14 +281,14 @@ public class OTR_CameraStates : MonoBehaviour
 		}
 		// Central box: x from 12% to 88% of the width, y from 14% to 86% of the height. On a 1000
 		// px wide screen that is 120 to 880.
-		float num = (float)UnityEngine.Screen.width * 0.5f;
-		float num2 = (float)UnityEngine.Screen.height * 0.5f;
-		float num3 = (float)UnityEngine.Screen.width * 0.88f;
-		float num4 = (float)UnityEngine.Screen.width - num3;
-		float num5 = (float)UnityEngine.Screen.height * 0.86f;
-		float num6 = (float)UnityEngine.Screen.height - num5;
-		float num7 = Input.mousePosition.x;
-		float num8 = Input.mousePosition.y;
+		float centerX = UnityEngine.Screen.width * 0.5f;
+		float centerY = UnityEngine.Screen.height * 0.5f;
+		float boxRight = UnityEngine.Screen.width * 0.88f;
+		float boxLeft = UnityEngine.Screen.width - boxRight;
+		float boxTop = UnityEngine.Screen.height * 0.86f;
+		float boxBottom = UnityEngine.Screen.height - boxTop;
+		float mouseX = Input.mousePosition.x;
+		float mouseY = Input.mousePosition.y;
 		float deltaTime = TimeManager.Instance.MasterSource.DeltaTime;
 		if (noiseActive)
 		{
@@ -296,19 +296,19 @@ public class OTR_CameraStates : MonoBehaviour
 			zoomNoiseTime += deltaTime * 1.666f;
 			// Requires StartCameraNoise to have filled zoomNoiseMap. The modulo wraps the control
 			// points around the 40 entries.
-			Vector3 vector = CubicInt(zoomNoiseMap[zoomNoiseIndex], zoomNoiseMap[(zoomNoiseIndex + 1) % zoomNoiseMap.Count], zoomNoiseMap[(zoomNoiseIndex + 2) % zoomNoiseMap.Count], zoomNoiseMap[(zoomNoiseIndex + 3) % zoomNoiseMap.Count], Mathf.Clamp(zoomNoiseTime, 0f, 1f));
-			num7 += vector.x * noiseFactor;
-			num8 += vector.y * noiseFactor;
+			Vector3 noise = CubicInt(zoomNoiseMap[zoomNoiseIndex], zoomNoiseMap[(zoomNoiseIndex + 1) % zoomNoiseMap.Count], zoomNoiseMap[(zoomNoiseIndex + 2) % zoomNoiseMap.Count], zoomNoiseMap[(zoomNoiseIndex + 3) % zoomNoiseMap.Count], Mathf.Clamp(zoomNoiseTime, 0f, 1f));
+			mouseX += noise.x * noiseFactor;
+			mouseY += noise.y * noiseFactor;
 		}
 		// The next segment starts on the last control point of this one, so the shake path has no
 		// jump.
-		if ((double)zoomNoiseTime >= 1.0)
+		if (zoomNoiseTime >= 1.0)
 		{
 			zoomNoiseTime = 0f;
 			zoomNoiseIndex = (zoomNoiseIndex + 3) % zoomNoiseMap.Count;
 		}
 		// The cursor is hidden only while the noisy point is inside the central box.
-		if (num7 <= num3 && num7 >= num4 && num8 <= num5 && num8 >= num6)
+		if (mouseX <= boxRight && mouseX >= boxLeft && mouseY <= boxTop && mouseY >= boxBottom)
 		{
 			UnityEngine.Screen.showCursor = false;
 		}
@@ -318,17 +318,17 @@ public class OTR_CameraStates : MonoBehaviour
 		}
 		// Yaw: on a 1000 px screen, mouse x = 880 gives (880 - 500) / 380 = 1, i.e. +30 degrees.
 		// Beyond the box the value is clamped.
-		float num9 = num7 - num;
-		float num10 = num9 / (num3 - num);
-		num10 = Mathf.Clamp(num10, -1f, 1f);
-		float num11 = startRotationY + num10 * 30f;
+		float offsetX = mouseX - centerX;
+		float yawCoef = offsetX / (boxRight - centerX);
+		yawCoef = Mathf.Clamp(yawCoef, -1f, 1f);
+		float yaw = startRotationY + yawCoef * 30f;
 		// Pitch is limited to plus or minus 15 degrees. A higher mouse gives a negative offset, so
 		// the camera looks up.
-		float num12 = num2 - num8;
-		float num13 = num12 / (num5 - num2);
-		num13 = Mathf.Clamp(num13, -1f, 1f);
-		float num14 = startRotationX + num13 * 15f;
-		base.transform.rotation = Quaternion.Euler(num14, num11, 0f);
+		float offsetY = centerY - mouseY;
+		float pitchCoef = offsetY / (boxTop - centerY);
+		pitchCoef = Mathf.Clamp(pitchCoef, -1f, 1f);
+		float pitch = startRotationX + pitchCoef * 15f;
+		base.transform.rotation = Quaternion.Euler(pitch, yaw, 0f);
 		// FOV widens by 16 degrees per second and is clamped to [44.5, 47].
 		cameraRef.fieldOfView += deltaTime * 16f;
 		cameraRef.fieldOfView = Mathf.Clamp(cameraRef.fieldOfView, minFov, maxFov);
@@ -372,17 +372,17 @@ public class OTR_CameraStates : MonoBehaviour
 	{
 		float totalTime = TimeManager.Instance.MasterSource.TotalTime;
 		float deltaTime = TimeManager.Instance.MasterSource.DeltaTime;
-		float num = 4.35f;
+		float waitTime = 4.35f;
 		if (Application.loadedLevelName == "level_10" && gameManager.GameOverType == OTR_GameManager.GameOverTypes.Finished)
 		{
 			// On the final scene the camera drifts 0.2 units per second along -x, and the wait is
 			// 6 s instead of 4.35 s.
 			base.transform.position -= Vector3.right * deltaTime * 0.2f;
-			num = 6f;
+			waitTime = 6f;
 		}
 		// stateEnterTime > 0 skips the -1 left by OnReset. actionTaken makes GoToReward fire only
 		// once.
-		if (totalTime - stateEnterTime > num && !actionTaken && stateEnterTime > 0f)
+		if (totalTime - stateEnterTime > waitTime && !actionTaken && stateEnterTime > 0f)
 		{
 			actionTaken = true;
 			UnityEngine.Debug.Log("GO TO REWARD");
