@@ -127,7 +127,7 @@ public class OTR_GameManager : MonoBehaviour
 	public void AddScore(int scoreToAdd)
 	{
 		score += scoreToAdd;
-		interfaces.SendMessage("CreateFlyier", new OTR_Interface.FlyiersOptions(OTR_Interface.FlyiersOptions.FlyierType.Points, "+" + scoreToAdd, (int)((float)UnityEngine.Screen.width * 0.5f), (int)((float)UnityEngine.Screen.height * 0.5f)));
+		interfaces.SendMessage("CreateFlyier", new OTR_Interface.FlyiersOptions(OTR_Interface.FlyiersOptions.FlyierType.Points, "+" + scoreToAdd, (int)(UnityEngine.Screen.width * 0.5f), (int)(UnityEngine.Screen.height * 0.5f)));
 		interfaces.SendMessage("UpdateScore", score);
 	}
 
@@ -151,20 +151,20 @@ public class OTR_GameManager : MonoBehaviour
 
 	private void SpecialWeaponFired(Vector3 weaponPos)
 	{
-		GameObject gameObject = InstantiateSpecialWeapon("energyWave", weaponPos);
-		OTR_SpecialWeaponWave oTR_SpecialWeaponWave = gameObject.AddComponent<OTR_SpecialWeaponWave>();
-		oTR_SpecialWeaponWave.ObjToFollow = playerRef;
+		GameObject weapon = InstantiateSpecialWeapon("energyWave", weaponPos);
+		OTR_SpecialWeaponWave wave = weapon.AddComponent<OTR_SpecialWeaponWave>();
+		wave.ObjToFollow = playerRef;
 	}
 
 	private GameObject InstantiateSpecialWeapon(string weaponkey, Vector3 weaponPos)
 	{
-		OTR_WeaponsGraphicsSelection component = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<OTR_WeaponsGraphicsSelection>();
-		if (null == component)
+		OTR_WeaponsGraphicsSelection graphicsSelection = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<OTR_WeaponsGraphicsSelection>();
+		if (null == graphicsSelection)
 		{
 			UnityEngine.Debug.Log("*************** null == weaponSelection");
 			return InstantiateSpecialWeaponPlaceHolder(weaponPos);
 		}
-		GameObject sweapobj = Object.Instantiate(component.GetGameObjectById(weaponkey)) as GameObject;
+		GameObject sweapobj = Object.Instantiate(graphicsSelection.GetGameObjectById(weaponkey)) as GameObject;
 		sweapobj.transform.position = weaponPos;
 		Vector3 localScale = new Vector3(OTR_SpecialWeaponWave.START_SCALE, OTR_SpecialWeaponWave.START_SCALE, OTR_SpecialWeaponWave.START_SCALE);
 		sweapobj.transform.localScale = localScale;
@@ -173,17 +173,17 @@ public class OTR_GameManager : MonoBehaviour
 
 	private GameObject InstantiateSpecialWeaponPlaceHolder(Vector3 weaponPos)
 	{
-		GameObject gameObject = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
-		gameObject.transform.position = weaponPos;
-		Vector3 localScale = gameObject.transform.localScale;
+		GameObject placeHolder = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+		placeHolder.transform.position = weaponPos;
+		Vector3 localScale = placeHolder.transform.localScale;
 		localScale.y = 0.05f;
-		gameObject.transform.localScale = localScale;
+		placeHolder.transform.localScale = localScale;
 		Shader shader = Shader.Find("Transparent/Diffuse");
-		gameObject.renderer.material.shader = shader;
+		placeHolder.renderer.material.shader = shader;
 		Color color = Color.cyan;
 		color.a = 0.5f;
-		gameObject.renderer.material.color = color;
-		return gameObject;
+		placeHolder.renderer.material.color = color;
+		return placeHolder;
 	}
 
 	private void StartGameplay()
@@ -246,7 +246,7 @@ public class OTR_GameManager : MonoBehaviour
 		InitializeSession();
 		gameCamera = GameCamera.Instance;
 		UnityEngine.Debug.Log("OTR_GameManager NewSession " + gameCamera);
-		gameCamera.State = 0;
+		gameCamera.State = (int)GameCamera.States.FollowVehicle;
 		gameState = GameStates.Show;
 	}
 
@@ -255,7 +255,7 @@ public class OTR_GameManager : MonoBehaviour
 		gameState = GameStates.WaitStart;
 		hurryUpPlayed = false;
 		SoundsManager.Instance.SendMessage("StopMusicSource");
-		gameCamera.State = 0;
+		gameCamera.State = (int)GameCamera.States.FollowVehicle;
 		startGameplayTime = -1f;
 	}
 
@@ -282,9 +282,9 @@ public class OTR_GameManager : MonoBehaviour
 			TrafficManager.Instance.InitTrafficBranches();
 			playerRef = GameObject.FindGameObjectWithTag("Player").transform.Find("veh_chassis_rb").gameObject;
 			startTrackPos = playerRef.GetComponent<VehicleTrackData>().TrackPosition;
-			VehicleTrackData component = GameObject.Find("Finish").GetComponent<VehicleTrackData>();
-			component.SendMessage("OnPostInit");
-			endTrackPos = component.TrackPosition;
+			VehicleTrackData finish = GameObject.Find("Finish").GetComponent<VehicleTrackData>();
+			finish.SendMessage("OnPostInit");
+			endTrackPos = finish.TrackPosition;
 			// Divisor in GetPlayerTrackPerc. If Finish sits at the start position, the result is
 			// no longer a finite fraction.
 			trackLenght = endTrackPos - startTrackPos;
@@ -393,7 +393,7 @@ public class OTR_GameManager : MonoBehaviour
 		if (gameOverType == GameOverTypes.None && PlayerPassedFinishLine())
 		{
 			gameOverType = GameOverTypes.Finished;
-			fadeOutTime = 0.5f;
+			fadeOutTime = GOOD_END_FADE_OUT_TIME;
 			// levelId 9 is treated as the final level, with its own win message and final scene.
 			if (levelId == 9)
 			{
@@ -412,19 +412,19 @@ public class OTR_GameManager : MonoBehaviour
 			{
 				gameState = GameStates.EndBad;
 				soundsManager.SendMessage("PlayNegJingle");
-				fadeOutTime = 0.1f;
+				fadeOutTime = BAD_END_FADE_OUT_TIME;
 			}
 			else if (gameOverType == GameOverTypes.Damaged)
 			{
 				gameState = GameStates.EndBad;
 				soundsManager.SendMessage("PlayNegJingle");
-				fadeOutTime = 0.1f;
+				fadeOutTime = BAD_END_FADE_OUT_TIME;
 			}
 			else if (gameOverType == GameOverTypes.Finished)
 			{
 				gameState = GameStates.EndGood;
 				soundsManager.SendMessage("PlayPosJingle");
-				fadeOutTime = 0.5f;
+				fadeOutTime = GOOD_END_FADE_OUT_TIME;
 			}
 			// One-time end actions: start the 5 s ending timer, hand the player to AI, and silence
 			// sounds.
@@ -453,13 +453,13 @@ public class OTR_GameManager : MonoBehaviour
 		// next scene is requested.
 		if (levelEndTimer != -1f)
 		{
-			float num = levelEndTimer;
+			float prevLevelEndTimer = levelEndTimer;
 			levelEndTimer += TimeManager.Instance.MasterSource.DeltaTime;
-			if (num <= 5f - fadeOutTime && levelEndTimer >= 5f - fadeOutTime)
+			if (prevLevelEndTimer <= ENDING_TIME - fadeOutTime && levelEndTimer >= ENDING_TIME - fadeOutTime)
 			{
 				interfaces.StartFadeOut(fadeOutTime);
 			}
-			else if (num <= 5f && levelEndTimer >= 5f)
+			else if (prevLevelEndTimer <= ENDING_TIME && levelEndTimer >= ENDING_TIME)
 			{
 				levelEndTimer = -1f;
 				if (levelId == 9 && gameState == GameStates.EndGood)
@@ -477,27 +477,27 @@ public class OTR_GameManager : MonoBehaviour
 	private void StartFinalScene()
 	{
 		UnityEngine.Debug.Log("StartFinalScene - OTR_GameManager");
-		gameCamera.State = 3;
+		gameCamera.State = (int)GameCamera.States.InitialSequenceCam;
 		playerRef.SendMessage("SetAIEnabled", true);
 		playerRef.SendMessage("DisableWeapon");
 		interfaces.SendMessage("HideShowIngame", false);
 		// Puts the car at (0, 0, 45) facing identity with no spin for the final scene.
 		playerRef.rigidbody.transform.position = new Vector3(0f, 0f, 45f);
 		playerRef.rigidbody.transform.rotation = Quaternion.identity;
-		playerRef.rigidbody.angularVelocity = default(Vector3);
+		playerRef.rigidbody.angularVelocity = Vector3.zero;
 		playerRef.GetComponent<VehiclePhysics>().DynamicStart = 100f;
 		playerRef.GetComponent<VehiclePhysics>().EngineTorqueCoeff = 0.275f;
-		GameObject gameObject = GameObject.FindGameObjectWithTag("BonusContainer");
-		if (gameObject != null)
+		GameObject bonusContainer = GameObject.FindGameObjectWithTag("BonusContainer");
+		if (bonusContainer != null)
 		{
-			gameObject.SetActiveRecursively(false);
+			bonusContainer.SetActiveRecursively(false);
 		}
 	}
 
 	private void InitialSequenceStart()
 	{
 		UnityEngine.Debug.Log("InitialSequenceStart");
-		gameCamera.State = 3;
+		gameCamera.State = (int)GameCamera.States.InitialSequenceCam;
 		isInInitialSequence = true;
 		playerRef.SendMessage("SetAIEnabled", true);
 		playerRef.SendMessage("DisableWeapon");
@@ -522,18 +522,18 @@ public class OTR_GameManager : MonoBehaviour
 		{
 			return;
 		}
-		// At 14 s after the level starts, the camera goes to state 0 and Ready is shown. The State
+		// At 14 s after the level starts, the camera goes to FollowVehicle and Ready is shown. The State
 		// check makes this happen once.
-		if ((double)(now - levelStartTime) >= 14.0 && gameCamera.State != 0)
+		if (now - levelStartTime >= 14.0 && gameCamera.State != (int)GameCamera.States.FollowVehicle)
 		{
-			gameCamera.State = 0;
+			gameCamera.State = (int)GameCamera.States.FollowVehicle;
 			interfaces.SendMessage("HideIntroMask");
 			interfaces.SendMessage("CreateFlyier", new OTR_Interface.FlyiersOptions(OTR_Interface.FlyiersOptions.FlyierType.ReadyGo, "{ingame_ready}", 341, 115));
 			soundsManager.SendMessage("PlayGeneralGameSound", OTR_SoundsManager.GeneralGameSounds.Ready);
 		}
 		// At 15 s, Go. The intro closes before StartGameplay so the player has control when the
 		// timer starts.
-		if ((double)(now - levelStartTime) >= 15.0)
+		if (now - levelStartTime >= 15.0)
 		{
 			interfaces.SendMessage("CreateFlyier", new OTR_Interface.FlyiersOptions(OTR_Interface.FlyiersOptions.FlyierType.ReadyGo, "{ingame_go}", 341, 115));
 			soundsManager.SendMessage("PlayGeneralGameSound", OTR_SoundsManager.GeneralGameSounds.Go);
