@@ -3,7 +3,7 @@ using SBS.Math;
 
 /// <summary>
 /// Short crash close-up: the camera sits at a preset offset from the target, turns halfway toward
-/// the crash object, and returns to state 0 after 1.5 s.
+/// the crash object, and returns to the follow camera after 1.5 s.
 /// </summary>
 public class SpecialCrashCam : MonoBehaviour 
 {
@@ -95,7 +95,7 @@ public class SpecialCrashCam : MonoBehaviour
         if(time - startTime > 1.5f)
         {
             FiniteStateMachine fsm = GameCamera.Instance.gameObject.GetComponent<FiniteStateMachine>();
-            fsm.State = 0;
+            fsm.State = (int)GameCamera.States.FollowVehicle;
         }
     }
     

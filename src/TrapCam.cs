@@ -58,7 +58,7 @@ public class TrapCam : MonoBehaviour
         startCamTimer = time;
         
         gameObject.transform.position = camPos;
-        gameObject.transform.LookAt(camTarget, (Vector3)SBSVector3.up);
+        gameObject.transform.LookAt(camTarget, SBSVector3.up);
         gameObject.camera.fieldOfView = 35f;
     }
     
@@ -96,13 +96,13 @@ public class TrapCam : MonoBehaviour
         // changes.
         float t = (time - startCamTimer) / timeLength;
         gameObject.transform.position = camPos + (camPosTo - camPos) * t;
-        gameObject.transform.LookAt(camTarget + (camTargetTo - camTarget) * t + (Vector3)noise, (Vector3)SBSVector3.up);
-        // When the game is over, the camera stays in this state and does not return to state 0;
+        gameObject.transform.LookAt(camTarget + (camTargetTo - camTarget) * t + (Vector3)noise, SBSVector3.up);
+        // When the game is over, the camera stays in this state and does not return to the follow camera;
         // gameManager is null until OnLevelStarted has run.
         if(t >= 1.0f && gameManager.GameOverType == OTR_GameManager.GameOverTypes.None)
         {
             FiniteStateMachine fsm = GameCamera.Instance.gameObject.GetComponent<FiniteStateMachine>();
-            fsm.State = 0;
+            fsm.State = (int)GameCamera.States.FollowVehicle;
         }
     }
     
