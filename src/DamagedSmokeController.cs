@@ -29,9 +29,9 @@ public class DamagedSmokeController : MonoBehaviour
         smokeParticleGo.transform.position = gameObject.transform.TransformPoint(offsetPos);
         // Rotation is set after parenting, but it is a world rotation, so it ignores how the car
         // is oriented.
-        SBSQuaternion q = SBSQuaternion.AngleAxis(rotX, (SBSVector3)Vector3.right);
+        SBSQuaternion q = SBSQuaternion.AngleAxis(rotX, Vector3.right);
         smokeParticleGo.transform.parent = transform;    
-        smokeParticleGo.transform.rotation = (Quaternion)q;
+        smokeParticleGo.transform.rotation = q;
         smokeParticle = smokeParticleGo.GetComponent<ParticleSystem>();
     
         health = gameObject.GetComponent<Health>();

@@ -93,7 +93,7 @@ public class GameCamera : FiniteStateMachine
 	{
 		if(State == (int)States.FollowVehicle) {
 			FollowVehicle current = gameObject.GetComponent<FollowVehicle>(); 
-			current.SetupCamInterp((DALTETECVector3)new Vector3(3.5f, 1.5f, -6.0f), (DALTETECVector3) new Vector3(0, 0.25f , -1), TimeManager.Instance.MasterSource.TotalTime , 4.0f);
+			current.SetupCamInterp(new Vector3(3.5f, 1.5f, -6.0f), new Vector3(0, 0.25f , -1), TimeManager.Instance.MasterSource.TotalTime , 4.0f);
 		}
 
 

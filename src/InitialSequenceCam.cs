@@ -125,7 +125,7 @@ public class InitialSequenceCam : MonoBehaviour
         Vector3 startCamWorldSpaceLookAt = vehicle.transform.TransformPoint(animationData[animationDataIndex].camTarget);
         
         gameObject.transform.position = startCamWorldSpacePos;
-        gameObject.transform.LookAt(startCamWorldSpaceLookAt, (Vector3)SBSVector3.up);
+        gameObject.transform.LookAt(startCamWorldSpaceLookAt, SBSVector3.up);
         gameObject.camera.fieldOfView = animationData[animationDataIndex].fov;
     }
     
@@ -139,7 +139,7 @@ public class InitialSequenceCam : MonoBehaviour
         SBSVector3 right = SBSVector3.Cross(up, forward);
         
         SBSMatrix4x4 vehFrame = new SBSMatrix4x4();
-        vehFrame.position = (SBSVector3)vehicle.transform.position;
+        vehFrame.position = vehicle.transform.position;
         vehFrame.xAxis = right;
         vehFrame.yAxis = up;
         vehFrame.zAxis = forward;
@@ -161,6 +161,6 @@ public class InitialSequenceCam : MonoBehaviour
     {
         Vector3 wsCamTargetAtStart = vehicle.transform.position + vehFrame.MultiplyVector(animationData[animationDataIndex].camTarget);
         Vector3 wsCamTargetAtEnd = vehicle.transform.position + vehFrame.MultiplyVector(animationData[animationDataIndex].camTargetTo);
-        gameObject.transform.LookAt(wsCamTargetAtStart + (wsCamTargetAtEnd - wsCamTargetAtStart) * tCoeff, (Vector3)SBSVector3.up);
+        gameObject.transform.LookAt(wsCamTargetAtStart + (wsCamTargetAtEnd - wsCamTargetAtStart) * tCoeff, SBSVector3.up);
     }
 }

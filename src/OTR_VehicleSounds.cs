@@ -289,7 +289,7 @@ public class OTR_VehicleSounds : MonoBehaviour {
             float volumeMultiplier = 0.7f;
             float minPitch = 0.025f;
 
-            AudioSource source = (AudioSource)sources[i];
+            AudioSource source = sources[i];
             var contactData = vehiclePhysics.GetWheelContactProperties(i);
             // A wheel with no contact data is treated as tarmac. The surface enum value selects
             // the slide clip, clamped to the array length.

@@ -86,7 +86,7 @@ public class TrafficManager : MonoBehaviour
 			// behind the player instead of ahead.
 			if (
 				Vector3.Dot( playerTrackData.gameObject.rigidbody.velocity, 
-				            (Vector3) playerTrackData.TokenTangent) < 10.0f
+				            playerTrackData.TokenTangent) < 10.0f
 			   )
 			{
 				data.trackPos = playerTrackData.TrackPosition + trackPosRangeMin * 0.95f;

@@ -75,7 +75,7 @@ public class TrapTrigger : MonoBehaviour {
 			
 				////////SHAKE CAM
 				GameCamera.ShakeData camShake = new GameCamera.ShakeData( 
-					(float)TimeManager.Instance.MasterSource.TotalTime,
+					TimeManager.Instance.MasterSource.TotalTime,
 					3.0f, 8.0f,true);
 				GameCamera.Instance.StartShake(camShake);
 				
