@@ -50,11 +50,9 @@ public class Explosion : MonoBehaviour
             {
                 Transform child = gameObject.transform.GetChild(i);
             
-                Quaternion childRot = child.rotation * Quaternion.AngleAxis(Random.Range(0.0f, 180.0f), (Vector3) SBSVector3.up);
+                Quaternion childRot = child.rotation * Quaternion.AngleAxis(Random.Range(0.0f, 180.0f), SBSVector3.up);
         
-                // The "as GameObject" cast on a ParticleSystem instance yields null; the variable
-                // is never used after this line.
-                GameObject particle = Instantiate(particleSource, child.position, childRot) as GameObject;
+                Instantiate(particleSource, child.position, childRot);
             }
         }
     }

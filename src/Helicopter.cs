@@ -158,17 +158,15 @@ public class Helicopter : MonoBehaviour
 		{
 			if (trans.name.StartsWith("police_copter"))
 			{
-				Transform trans2 = trans;
-				
-				foreach(Transform trans3 in trans2)
+				foreach(Transform part in trans)
 				{
-					if (trans3.name.StartsWith("MainPropeller"))
+					if (part.name.StartsWith("MainPropeller"))
 					{
-						_mainPropeller = trans3;
+						_mainPropeller = part;
 					}
-					else if (trans3.name.StartsWith("BackPropeller"))
+					else if (part.name.StartsWith("BackPropeller"))
 					{
-						_backPropeller = trans3;
+						_backPropeller = part;
 					}
 				}
 			}

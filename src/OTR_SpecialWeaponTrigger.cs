@@ -104,10 +104,10 @@ public class OTR_SpecialWeaponTrigger : MonoBehaviour
 		readyToFire = false;
 		reloadingTime = 0f;
 		
-		GameObject gameManagers = GameObject.Find("Root");
+		GameObject root = GameObject.Find("Root");
 		// Every component under the "Root" object receives SpecialWeaponFired with the firing
 		// position.
-		gameManagers.BroadcastMessage("SpecialWeaponFired", this.transform.position);
+		root.BroadcastMessage("SpecialWeaponFired", this.transform.position);
 		soundsManager.SendMessage("PlayGeneralGameSound", OTR_SoundsManager.GeneralGameSounds.Weapon);
 	}
 	
@@ -158,7 +158,6 @@ public class OTR_SpecialWeaponTrigger : MonoBehaviour
 			return 1f;
 		}
 		
-		float currentDT = TimeManager.Instance.MasterSource.TotalTime;
 		// A rechargeTime of zero makes this 0/0, which is NaN.
 		float rechargePercentage = Mathf.Clamp01((reloadingTime) / (rechargeTime));
 		

@@ -57,8 +57,6 @@ public class TrapBehaviour : MonoBehaviour {
 	public void TrapActivation(){
 		if(!_activated){
 			Debug.Log("******** Activate TRAP ");
-			double t1 = TimeManager.Instance.MasterSource.TotalTime;
-
 			if(audio != null)
 			{
 				SoundsManager.Instance.PlaySource(audio);
