@@ -95,10 +95,10 @@ public class OTR_SpecialWeaponWave : MonoBehaviour
 	
 	private void Expand()
 	{
-		float yScale = START_SCALE  + expansionSpeed * lifeTime;
-		// Only the middle (Y) component is clamped at MAX_Y_SCALE, despite the variable names.
-		float xzScale =  Mathf.Clamp(START_SCALE  + expansionSpeed * lifeTime, 0, MAX_Y_SCALE);
-		transform.localScale = new Vector3(yScale, xzScale, yScale); 
+		float xzScale = START_SCALE  + expansionSpeed * lifeTime;
+		// Only the height is clamped, at MAX_Y_SCALE.
+		float yScale =  Mathf.Clamp(START_SCALE  + expansionSpeed * lifeTime, 0, MAX_Y_SCALE);
+		transform.localScale = new Vector3(xzScale, yScale, xzScale); 
 	}
 	
 	private void DieIfLifeTimeElapsed()

@@ -23,9 +23,9 @@ public class OTR_WeaponsGraphicsSelection : MonoBehaviour {
     /// key makes Add throw.
     /// </summary>
     private void StoreListsToDictionary() {
-        int length1 = weaponsKeys.Count;
-        int length2 = weaponsPrefabs.Count;
-        int shortestLen = Mathf.Min(length1, length2);
+        int keysCount = weaponsKeys.Count;
+        int prefabsCount = weaponsPrefabs.Count;
+        int shortestLen = Mathf.Min(keysCount, prefabsCount);
         prefabsByKey = new Dictionary<string, GameObject>();
         for (int i = 0; i < shortestLen; i++) {
             prefabsByKey.Add(weaponsKeys[i], weaponsPrefabs[i]);
