@@ -101,17 +101,17 @@ public class Missile : MonoBehaviour
 		LevelRoot.Instance.BroadcastMessage ("OnMissileExplosion",expl_data);
 
 		
-		AudioSource adss = source.AddComponent<AudioSource>();
+		AudioSource explosionAudio = source.AddComponent<AudioSource>();
 		
 		OTR_SoundsManager soundsManager = GameObject.Find("OTR_SoundsManager").GetComponent<OTR_SoundsManager>();
 		
-		adss.clip = soundsManager.GetRandomExplosion();
-		adss.minDistance = 0;
+		explosionAudio.clip = soundsManager.GetRandomExplosion();
+		explosionAudio.minDistance = 0;
 		// Linear rolloff makes the explosion fade to silence at 200 units.
-		adss.maxDistance = 200;
-		adss.rolloffMode = AudioRolloffMode.Linear;
+		explosionAudio.maxDistance = 200;
+		explosionAudio.rolloffMode = AudioRolloffMode.Linear;
 		
-		SoundsManager.Instance.PlaySource(adss);
+		SoundsManager.Instance.PlaySource(explosionAudio);
 		
 		explTime = time;
 		

@@ -67,24 +67,24 @@ public class PlayerCollisionHandler : MonoBehaviour {
         // Damage is skipped when the same category (wall 0.85 s, police or traffic 0.5 s) was hit
         // within its window. The timer refreshes on every hit, so sustained contact keeps
         // suppressing damage.
-        var validation = false;
+        var ignoreHit = false;
         if (!otherNPC && !traffHit) {
             if (timeMaster - lastWallHitTimer < 0.85f) {
-                validation = true;
+                ignoreHit = true;
             }
             lastWallHitTimer = timeMaster;
         } else if (otherNPC) {
             if (timeMaster - lastPoliceHitTimer < 0.5f) {
-                validation = true;
+                ignoreHit = true;
             }
             lastPoliceHitTimer = timeMaster;
         } else if (traffHit) {
             if (timeMaster - lastTrafficHitTimer < 0.5f) {
-                validation = true;
+                ignoreHit = true;
             }
             lastTrafficHitTimer = timeMaster;
         }
-        if (vehicleCollisionHit.intensity > 0.0f && !validation) {
+        if (vehicleCollisionHit.intensity > 0.0f && !ignoreHit) {
             Debug.Log("Subisco "+vehicleCollisionHit.intensity);
             healthRef.ApplyDamage(vehicleCollisionHit.intensity);
             if (otherNPC) {

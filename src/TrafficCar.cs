@@ -312,26 +312,26 @@ public class TrafficCar : MonoBehaviour
 		var relativeVelInFront = 0.0f;
 		var relativeVelInRear = 0.0f;
 		
-		var checkLeftTraffic = new TrafficCar [2] 
+		var checkSideTraffic = new TrafficCar [2] 
 		{ 
 			checkRight == null ? null : checkRight.GetComponent<TrafficCar>(), 
 			checkLeft == null ? null : checkLeft.GetComponent<TrafficCar>() 
 		};
 		
-		var checkLeftPlayer = new IVehiclePhysics[2] { null, null };
+		var checkSidePlayer = new IVehiclePhysics[2] { null, null };
 		IVehiclePhysics carInFrontPlayer = null;
 
 		if (checkRight != null)
 		{
-			checkLeftPlayer[0] = checkRight.GetComponent<VehiclePhysics>();
-			if (checkLeftPlayer[0] == null && checkLeftTraffic[0] == null) 
-				checkLeftPlayer[0] = checkRight.GetComponent<VehiclePhysicsSimple>();
+			checkSidePlayer[0] = checkRight.GetComponent<VehiclePhysics>();
+			if (checkSidePlayer[0] == null && checkSideTraffic[0] == null) 
+				checkSidePlayer[0] = checkRight.GetComponent<VehiclePhysicsSimple>();
 		}
 		if (checkLeft != null)
 		{
-			checkLeftPlayer[1] = checkLeft.GetComponent<VehiclePhysics>();
-			if (checkLeftPlayer[1] == null && checkLeftTraffic[1] == null) 
-				checkLeftPlayer[1] = checkLeft.GetComponent<VehiclePhysicsSimple>();
+			checkSidePlayer[1] = checkLeft.GetComponent<VehiclePhysics>();
+			if (checkSidePlayer[1] == null && checkSideTraffic[1] == null) 
+				checkSidePlayer[1] = checkLeft.GetComponent<VehiclePhysicsSimple>();
 		}
 		if (carInFront != null)
 		{
@@ -366,8 +366,8 @@ public class TrafficCar : MonoBehaviour
 				var surpassLane = GetSurpassLane(currentLane);
 				var canSurpass =  changeRoadLineEnabled && 
 							   	  surpassLane > -1 && !IsChangingLane && 
-                                  (checkLeftTraffic[surpassLane > currentLane ? 0 : 1] == null) &&                                     
-							      (checkLeftPlayer[surpassLane > currentLane ? 0 : 1] == null) &&
+                                  (checkSideTraffic[surpassLane > currentLane ? 0 : 1] == null) &&                                     
+							      (checkSidePlayer[surpassLane > currentLane ? 0 : 1] == null) &&
 			                      controller.CurrentSpeed >= minVelocityToChangeLane && (timeToReachInFront > changeLaneDuration);
 
 				if (canSurpass)
@@ -399,8 +399,8 @@ public class TrafficCar : MonoBehaviour
 			{
 				var lowSpeedLane = GetLowSpeedLane(currentLane);
 				var canSurpass =  changeRoadLineEnabled && lowSpeedLane > -1 && !IsChangingLane 
-							   && (checkLeftTraffic[lowSpeedLane > currentLane ? 0 : 1] == null) 
-							   && (checkLeftPlayer[lowSpeedLane > currentLane ? 0 : 1] == null) 
+							   && (checkSideTraffic[lowSpeedLane > currentLane ? 0 : 1] == null) 
+							   && (checkSidePlayer[lowSpeedLane > currentLane ? 0 : 1] == null) 
 			         			&& controller.CurrentSpeed >= minVelocityToChangeLane && (timeToReachInRear < changeLaneDuration);
 
 				if (canSurpass)
@@ -442,13 +442,13 @@ public class TrafficCar : MonoBehaviour
 		aiBase.targetSpeed = motion;
 		
 		#region try to avoid cars in the wrong direction on curves
-		var en = aiBase.targetPosition - transform.position;
-		en.y = 0.0f;
-		var e1 = transform.forward;
-		e1.y = 0.0f; e1.Normalize();
+		var toTarget = aiBase.targetPosition - transform.position;
+		toTarget.y = 0.0f;
+		var heading = transform.forward;
+		heading.y = 0.0f; heading.Normalize();
 		// If the target point is more than 10 degrees off the car's heading, as on tight curves,
 		// speed is capped at 40 km/h.
-		if (Vector3.Angle(en, e1) > 10.0f)
+		if (Vector3.Angle(toTarget, heading) > 10.0f)
 		{
 			aiBase.targetSpeed = Mathf.Min(aiBase.targetSpeed, 40 * VehicleUtils.ToMetersPerSecs);
 		}
@@ -489,10 +489,10 @@ public class TrafficCar : MonoBehaviour
 		{
 			// The ray starts 1000 m above the spot to find the ground and skips the Ignore Raycast
 			// and BranchWalls layers; 0.35 m lifts the car above the hit point.
-			if (Physics.Raycast((Vector3)(position + DALTETECVector3.up * 1000.0f), Vector3.down, out hit, 1500, ~((1 << LayerMask.NameToLayer("Ignore Raycast") | 1 << LayerMask.NameToLayer("BranchWalls")))))
+			if (Physics.Raycast(position + DALTETECVector3.up * 1000.0f, Vector3.down, out hit, 1500, ~((1 << LayerMask.NameToLayer("Ignore Raycast") | 1 << LayerMask.NameToLayer("BranchWalls")))))
 			{
 				position.y = hit.point.y + 0.35f;
-				var normal = DALTETECVector3.Cross(DALTETECVector3.up, (DALTETECVector3)hit.normal);
+				var normal = DALTETECVector3.Cross(DALTETECVector3.up, hit.normal);
 				if (DALTETECVector3.Dot(normal, normal) > DALTETECMath.SqrEpsilon)
 				{
 					// The tangent is tilted by the ground slope so the spawn rotation follows the
