@@ -485,14 +485,12 @@ public class OTR_Interface : FiniteStateMachine
 		mcLangFlags.addEventListener(MouseEvent.MOUSE_ENTER, OnLangEnter);
 		mcLangFlags.addEventListener(MouseEvent.MOUSE_LEAVE, OnLangLeave);
 		Debug.Log("@@@@ - Localizations.Instance.mcLanguage: " + Localizations.Instance.mcLanguage);
-		string currentLanguage = Localizations.Instance.currentLanguage;
-		string mcLanguage = Localizations.Instance.mcLanguage;
-		bool flag = !Localizations.Instance.CheckValidLanguage(Localizations.Instance.mcLanguage).Equals("en");
+		bool notEnglish = !Localizations.Instance.CheckValidLanguage(Localizations.Instance.mcLanguage).Equals("en");
 		switch (langSelType)
 		{
 		case LangSelectorType.mono:
 			mcLanguageSelectorModule.visible = Localizations.Instance.mcLanguage != "en";
-			mcLanguageSelectorModule.visible = flag;
+			mcLanguageSelectorModule.visible = notEnglish;
 			if (Localizations.Instance.currentLanguage != Localizations.Instance.mcLanguage)
 			{
 				mcLangFlags.gotoAndStop(Localizations.Instance.mcLanguage.ToUpper());
@@ -504,7 +502,7 @@ public class OTR_Interface : FiniteStateMachine
 			mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible = false;
 			if (firstTimeInStartPage)
 			{
-				if (Localizations.Instance.mcLanguage != "en" && flag)
+				if (Localizations.Instance.mcLanguage != "en" && notEnglish)
 				{
 					StartCoroutine(LaunchLangEvent(ontherungetaway_non_en));
 					languageEventsCounter++;
@@ -602,9 +600,9 @@ public class OTR_Interface : FiniteStateMachine
 			return;
 		}
 		MovieClip movieClip = evt.currentTarget as MovieClip;
-		int num = Array.IndexOf(mcLang, movieClip);
-		Localizations.Instance.currentLanguage = mcLang[num].currentLabel.ToLower();
-		mcLangFlags.gotoAndStop(mcLang[num].currentLabel.ToUpper());
+		int langIndex = Array.IndexOf(mcLang, movieClip);
+		Localizations.Instance.currentLanguage = mcLang[langIndex].currentLabel.ToLower();
+		mcLangFlags.gotoAndStop(mcLang[langIndex].currentLabel.ToUpper());
 		if (langSelType == LangSelectorType.menu)
 		{
 			mcFlagMenuAnim.gotoAndPlay("stop");
@@ -619,7 +617,7 @@ public class OTR_Interface : FiniteStateMachine
 			mcFlagPopup.visible = false;
 			disableInputForLang = false;
 		}
-		Localizations.Instance.changeLanguage(mcLang[num].currentLabel.ToLower());
+		Localizations.Instance.changeLanguage(mcLang[langIndex].currentLabel.ToLower());
 		mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible = false;
 	}
 
@@ -1140,10 +1138,10 @@ public class OTR_Interface : FiniteStateMachine
 		stage = MovieClipOverlayCameraBehaviour.instance.stage;
 		Debug.Log("################# OnEmptyPageEnter");
 		mcFade = new MovieClip("Flash/Utils.swf:mcFadeClass");
-		mcFade.scaleX = (float)Screen.width / 2f;
-		mcFade.scaleY = (float)Screen.height / 2f;
-		mcFade.x = (float)(-Screen.width) / 2f;
-		mcFade.y = (float)(-Screen.height) / 2f;
+		mcFade.scaleX = Screen.width / 2f;
+		mcFade.scaleY = Screen.height / 2f;
+		mcFade.x = -Screen.width / 2f;
+		mcFade.y = -Screen.height / 2f;
 		mcFade.alpha = 100f;
 		stage.addChild(mcFade);
 	}
@@ -1310,17 +1308,17 @@ public class OTR_Interface : FiniteStateMachine
 		localizationUtils.AddTranslationText(tfEnergyLabel, "{reward_energy_saved}");
 		btContinue = mcPopupOffgame.getChildByName<MovieClip>("btContinue");
 		localizationUtils.AddTranslationButton(btContinue, "{sp_continue}", LocalizedButton.ButtonType.small, LocalizedButton.Alignment.left, true, false);
-		int num = (int)healthRef.Energy;
+		int energy = (int)healthRef.Energy;
 		int score = gameManager.Score;
 		float gameplayTime = gameManager.GameplayTime;
-		energySavedScore = num * 10;
+		energySavedScore = energy * 10;
 		timeSavedScore = (int)gameplayTime * 10;
 		totalGameScore = score + timeSavedScore + energySavedScore;
 		tfCurrentScore.text = StringUtils.FormatGroupSeparator(score, ",");
 		tfTimeSavedTime.text = StringUtils.MillisecondsToTime(gameplayTime, false);
 		tfTimeSavedScore.text = "0";
 		tfTotalScore.text = StringUtils.FormatGroupSeparator(score, ",");
-		tfEnergy.text = num + "%";
+		tfEnergy.text = energy + "%";
 		tfEnergyScore.text = "0";
 		playerData.SetTotalScore(totalGameScore);
 		lastReward = playerData.NextLevel();
@@ -1338,53 +1336,53 @@ public class OTR_Interface : FiniteStateMachine
 	{
 		if (rewardAnimTime > 0f)
 		{
-			float num = 0.025f;
-			float num2 = 0.7f;
-			float num3 = 2750f;
+			float countStepTime = 0.025f;
+			float stepPauseTime = 0.7f;
+			float countSpeed = 2750f;
 			if (time > rewardAnimTime)
 			{
 				if (rewardAnimStep == 1f && mcRewardAnim.currentLabel != null && mcRewardAnim.currentLabel.Equals("step1"))
 				{
-					timeSavedScoreAnim += TimeManager.Instance.MasterSource.DeltaTime * num3;
-					if (timeSavedScoreAnim >= (float)timeSavedScore)
+					timeSavedScoreAnim += TimeManager.Instance.MasterSource.DeltaTime * countSpeed;
+					if (timeSavedScoreAnim >= timeSavedScore)
 					{
 						timeSavedScoreAnim = timeSavedScore;
 						rewardAnimStep += 1f;
-						rewardAnimTime = time + num2;
+						rewardAnimTime = time + stepPauseTime;
 						mcRewardAnim.play();
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardAnim);
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardCounterEnd);
 					}
 					else
 					{
-						rewardAnimTime = time + num;
+						rewardAnimTime = time + countStepTime;
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardCounter);
 					}
 					tfTimeSavedScore.text = StringUtils.FormatGroupSeparator((int)timeSavedScoreAnim, ",");
 				}
 				else if (rewardAnimStep == 2f && mcRewardAnim.currentLabel != null && mcRewardAnim.currentLabel.Equals("step2"))
 				{
-					energySavedScoreAnim += TimeManager.Instance.MasterSource.DeltaTime * num3;
-					if (energySavedScoreAnim >= (float)energySavedScore)
+					energySavedScoreAnim += TimeManager.Instance.MasterSource.DeltaTime * countSpeed;
+					if (energySavedScoreAnim >= energySavedScore)
 					{
 						energySavedScoreAnim = energySavedScore;
 						rewardAnimStep += 1f;
-						rewardAnimTime = time + num2;
+						rewardAnimTime = time + stepPauseTime;
 						mcRewardAnim.play();
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardAnim);
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardCounterEnd);
 					}
 					else
 					{
-						rewardAnimTime = time + num;
+						rewardAnimTime = time + countStepTime;
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardCounter);
 					}
 					tfEnergyScore.text = StringUtils.FormatGroupSeparator((int)energySavedScoreAnim, ",");
 				}
 				else if (rewardAnimStep == 3f && mcRewardAnim.currentLabel != null && mcRewardAnim.currentLabel.Equals("step3"))
 				{
-					totalGameScoreAnim += TimeManager.Instance.MasterSource.DeltaTime * num3;
-					if (totalGameScoreAnim >= (float)totalGameScore)
+					totalGameScoreAnim += TimeManager.Instance.MasterSource.DeltaTime * countSpeed;
+					if (totalGameScoreAnim >= totalGameScore)
 					{
 						totalGameScoreAnim = totalGameScore;
 						rewardAnimStep += 1f;
@@ -1393,7 +1391,7 @@ public class OTR_Interface : FiniteStateMachine
 					}
 					else
 					{
-						rewardAnimTime = time + num;
+						rewardAnimTime = time + countStepTime;
 						offgameSoundsManager.SendMessage("PlayRewardSound", OTR_OffgameSoundsManager.RewardSounds.RewardCounter);
 					}
 					tfTotalScore.text = StringUtils.FormatGroupSeparator((int)totalGameScoreAnim, ",");
@@ -1533,8 +1531,8 @@ public class OTR_Interface : FiniteStateMachine
 		string label = "{briefing_level" + (playerData.GetCurrentLevel() + 1) + "}";
 		localizationUtils.AddTranslationText(mcIntroMask.getChildByName<MovieClip>("mcIntroText").getChildByName<TextField>("tfLabel"), label);
 		introMaskStopped = false;
-		mcIntroMask.x = (float)Screen.width * 0.5f;
-		mcIntroMask.y = (float)Screen.height * 0.5f;
+		mcIntroMask.x = Screen.width * 0.5f;
+		mcIntroMask.y = Screen.height * 0.5f;
 		stage.addChildAt(mcIntroMask, 1);
 	}
 
@@ -1600,7 +1598,7 @@ public class OTR_Interface : FiniteStateMachine
 
 	protected void ShowPopup(string name, bool firstTime)
 	{
-		bool flag = 0 == popups.Count;
+		bool noPopupShown = 0 == popups.Count;
 		if (firstTime)
 		{
 			popups.AddLast(name);
@@ -1631,7 +1629,7 @@ public class OTR_Interface : FiniteStateMachine
 			mcPopupIngame.visible = true;
 			mcPopupTutorial.visible = false;
 		}
-		if (flag)
+		if (noPopupShown)
 		{
 			mcPopupIngame.gotoAndPlay(1);
 			mcPopupIngame.addFrameScript("stop", delegate
@@ -1815,8 +1813,8 @@ public class OTR_Interface : FiniteStateMachine
 		textField.textFormat.color = Color.red;
 		localizationUtils.AddTranslationText(textField, "{wrong_way}");
 		movieClip.name = "wrongWayFlyier";
-		movieClip.x = (float)Screen.width * 0.5f;
-		movieClip.y = (float)Screen.height * 0.3f;
+		movieClip.x = Screen.width * 0.5f;
+		movieClip.y = Screen.height * 0.3f;
 		flyiersList.Add(movieClip);
 		stage.addChild(movieClip);
 		wrongWayMc = movieClip;
@@ -1989,18 +1987,18 @@ public class OTR_Interface : FiniteStateMachine
 
 	private void RemoveAllPopupsExceptTutorial()
 	{
-		string text = null;
-		string text2 = null;
-		for (text2 = RemovePopup(); text2 != null; text2 = RemovePopup())
+		string tutorial = null;
+		string popup = null;
+		for (popup = RemovePopup(); popup != null; popup = RemovePopup())
 		{
-			if (IsAPopupTutorial(text2))
+			if (IsAPopupTutorial(popup))
 			{
-				text = text2;
+				tutorial = popup;
 			}
 		}
-		if (text != null)
+		if (tutorial != null)
 		{
-			ShowPopup(text);
+			ShowPopup(tutorial);
 		}
 	}
 
@@ -2119,7 +2117,7 @@ public class OTR_Interface : FiniteStateMachine
 			mcSpecialBarIco.gotoAndStop((mcSpecialBarLeft.currentFrame == 9) ? 2 : 1);
 			if (mcSpecialBarLeft.currentFrame == mcSpecialBarLeft.totalFrames && gameManager.GameState == OTR_GameManager.GameStates.Race)
 			{
-				CreateFlyier(new FlyiersOptions(FlyiersOptions.FlyierType.Text, "{weapon_ready}", (int)((float)Screen.width * 0.5f), 528));
+				CreateFlyier(new FlyiersOptions(FlyiersOptions.FlyierType.Text, "{weapon_ready}", (int)(Screen.width * 0.5f), 528));
 			}
 			if (!mcPressXForSpecialWeapon.visible && mcSpecialBarLeft.currentFrame == mcSpecialBarLeft.totalFrames)
 			{
@@ -2167,17 +2165,17 @@ public class OTR_Interface : FiniteStateMachine
 			tfTime.textFormat.color = Color.red;
 		}
 		tfTime.text = StringUtils.MillisecondsToTime(gameManager.GameplayTime, false);
-		float num = Vector3.Dot(humanTrackData.TokenTangent, humanTrackData.gameObject.transform.forward);
+		float forwardDot = Vector3.Dot(humanTrackData.TokenTangent, humanTrackData.gameObject.transform.forward);
 		if (healthRef.Energy <= 0f)
 		{
-			num = 1f;
+			forwardDot = 1f;
 		}
-		if (!wrongWayActive && num < -0.2f)
+		if (!wrongWayActive && forwardDot < -0.2f)
 		{
 			wrongWayActive = true;
 			CreateWrongWayFlyier();
 		}
-		if (num > 0f && wrongWayActive)
+		if (forwardDot > 0f && wrongWayActive)
 		{
 			wrongWayActive = false;
 			StopWrongWayFlyier();
@@ -2249,10 +2247,8 @@ public class OTR_Interface : FiniteStateMachine
 			break;
 		case "btPlayPopup":
 		case "btPlayTutorial":
-		{
-			string text = RemovePopup();
+			RemovePopup();
 			break;
-		}
 		case "btPlay":
 			RemoveAllPopupsExceptTutorial();
 			break;
@@ -2318,11 +2314,11 @@ public class OTR_Interface : FiniteStateMachine
 		}
 		if (_fadeEndTime > _fadeStartTime)
 		{
-			float num = Time.realtimeSinceStartup;
-			float t = Mathf.Clamp01((num - _fadeStartTime) / (_fadeEndTime - _fadeStartTime));
+			float now = Time.realtimeSinceStartup;
+			float t = Mathf.Clamp01((now - _fadeStartTime) / (_fadeEndTime - _fadeStartTime));
 			float t2 = 1f - t;
 			mcFade.alpha = _fadeStartValue * t2 + _fadeEndValue * t;
-			if (num > _fadeEndTime)
+			if (now > _fadeEndTime)
 			{
 				mcFade.alpha = _fadeEndValue;
 				_fadeEndTime = -1f;
@@ -2341,10 +2337,10 @@ public class OTR_Interface : FiniteStateMachine
 		MovieClipOverlayCameraBehaviour.overlayCameraName = "UICamera";
 		stage = MovieClipOverlayCameraBehaviour.instance.stage;
 		mcFade = new MovieClip("Flash/Utils.swf:mcFadeClass");
-		mcFade.scaleX = (float)Screen.width / 2f;
-		mcFade.scaleY = (float)Screen.height / 2f;
-		mcFade.x = (float)(-Screen.width) / 2f;
-		mcFade.y = (float)(-Screen.height) / 2f;
+		mcFade.scaleX = Screen.width / 2f;
+		mcFade.scaleY = Screen.height / 2f;
+		mcFade.x = -Screen.width / 2f;
+		mcFade.y = -Screen.height / 2f;
 		mcFade.alpha = 0f;
 		mcFade.mouseEnabled = false;
 		stage.addChild(mcFade);
