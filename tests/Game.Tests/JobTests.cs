@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job (DESIGN §8), through the program as the host joins it.</summary>
+/// <summary>One test a job of the game, through the program as the host joins it.</summary>
 public class JobTests
 {
 	[Fact]
-	public void Job01_StartPageAndFrontEnd()
+	public void StartPageAndFrontEnd()
 	{
 		World.Start();
 		World.Run(1f);
@@ -27,7 +27,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job02_NewGameBriefingLoadingIntro()
+	public void NewGameBriefingLoadingIntro()
 	{
 		World.Start();
 		World.Run(0.5f);
@@ -54,7 +54,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job03_DrivingAiHandOverAndHud()
+	public void DrivingAiHandOverAndHud()
 	{
 		World.Start();
 		World.Run(0.5f);
@@ -92,7 +92,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job04_FinishRewardNextLevelAndContinue()
+	public void FinishRewardNextLevelAndContinue()
 	{
 		World.PlayUntil(OTR_GameManager.GameOverTypes.Finished);
 		string prefs = World.Prefs;
@@ -134,7 +134,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job05_TimeOutNegativeRewardTryAgain()
+	public void TimeOutNegativeRewardTryAgain()
 	{
 		World.PlayUntil(OTR_GameManager.GameOverTypes.Timeout, 0f, 0f);
 		Assert.Contains("Time's up!", World.Screen);
@@ -157,7 +157,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job06_CarDestroyedNegativeRewardMenu()
+	public void CarDestroyedNegativeRewardMenu()
 	{
 		World.PlayUntil(OTR_GameManager.GameOverTypes.Damaged, 0.5f);
 		Assert.Equal(0f, World.Player<Health>().Energy);
@@ -175,7 +175,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job07_PauseHelpQuitPopupsAndSound()
+	public void PauseHelpQuitPopupsAndSound()
 	{
 		World.Start();
 		World.NewGameToRace();
@@ -226,7 +226,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_LanguageFlags()
+	public void LanguageFlags()
 	{
 		World.Start("it");
 		World.Run(1f);
@@ -253,7 +253,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_HighscoresAndPortalLinks()
+	public void HighscoresAndPortalLinks()
 	{
 		World.Start();
 		World.Run(1f);
@@ -284,7 +284,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_Bonuses()
+	public void Bonuses()
 	{
 		int scoreGain = 0;
 		float energyGain = 0f, weaponBefore = 0f;
@@ -328,7 +328,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job11_SpecialWeapon()
+	public void SpecialWeapon()
 	{
 		bool readyFlyer = false;
 		int score = 0, deaths = 0;
@@ -360,7 +360,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_TrafficSpawnLanesRecyclingTrucksAtRamps()
+	public void TrafficSpawnLanesRecyclingTrucksAtRamps()
 	{
 		int spawns = 0, recycled = 0;
 		float truckBlown = -1f;
@@ -398,7 +398,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job13_PoliceStagesChaseAndShooter()
+	public void PoliceStagesChaseAndShooter()
 	{
 		bool shooting = false, chased = false, overLimit = false;
 		PoliceManager.SpawnSetup[] stages = null;
@@ -442,7 +442,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job14_HelicopterMissilesBombTargetsExplosions()
+	public void HelicopterMissilesBombTargetsExplosions()
 	{
 		System.Collections.Generic.HashSet<Missile> missiles = new System.Collections.Generic.HashSet<Missile>();
 		System.Collections.Generic.HashSet<OTR_BombTarget> seenMarks = new System.Collections.Generic.HashSet<OTR_BombTarget>();
@@ -484,7 +484,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job15_TrapTriggerCameraShakeAndWreck()
+	public void TrapTriggerCameraShakeAndWreck()
 	{
 		World.TrySeeds(() => World.Drive(() => GameCamera.Instance.State == (int)GameCamera.States.TrapCam, 30f, 0.75f), "set off the trap");
 		Assert.Contains("******** Activate TRAP ", World.Log);
@@ -513,7 +513,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job16_CollisionsDamageSmokeDebrisDeath()
+	public void CollisionsDamageSmokeDebrisDeath()
 	{
 		bool debris = false, smokeAbove = false, smokeBelow = false;
 		float energyBeforeHit = 0f, hitEnergy = 0f, hit = 0f;
@@ -555,7 +555,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job17_Cameras()
+	public void Cameras()
 	{
 		World.Start();
 		World.Run(0.5f);
@@ -609,7 +609,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job18_MenuVehicleAndRaceSounds()
+	public void MenuVehicleAndRaceSounds()
 	{
 		World.Start();
 		World.Run(1f);
@@ -650,7 +650,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job19_LastLevelFinalSceneCreditsFinalReward()
+	public void LastLevelFinalSceneCreditsFinalReward()
 	{
 		string prefs = System.IO.Directory.CreateTempSubdirectory("gametest").FullName;
 		System.IO.File.WriteAllText(System.IO.Path.Combine(prefs, "prefs.txt"), "cl=9\nts=5000\nbs=5000\ntutorialShown=1\n");
@@ -690,7 +690,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job20_Effects()
+	public void Effects()
 	{
 		float muzzle = 0f;
 		bool dust = false;
@@ -741,7 +741,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job20_ExplosionGrowsFadesAndEnds()
+	public void ExplosionGrowsFadesAndEnds()
 	{
 		World.Start();
 		World.NewGameToRace();
