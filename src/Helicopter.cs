@@ -216,11 +216,11 @@ public class Helicopter : MonoBehaviour
 		}
 		
 		float desiredVel = _vel;
-		float t2 = 1.0f;
+		float speedScale = 1.0f;
 		
 		// Behind the target, speed follows the player's speed scaled from 1.0 to 1.5, plus 10. For
-		// example, a gap of 20 gives t2 = 1.2 and a desired speed of 10 + 1.2 times the player's
-		// speed.
+		// example, a gap of 20 gives speedScale = 1.2 and a desired speed of 10 + 1.2 times the
+		// player's speed.
 		if (deltaDesiredDist > 0)
 		{	
 			
@@ -228,22 +228,22 @@ public class Helicopter : MonoBehaviour
 			{
 				deltaDesiredDist = 50f;
 			}
-			t2 = 1.0f + 0.5f*(deltaDesiredDist/50f);	
-			desiredVel = 10.0f +playerPhysics.CurrentSpeed*t2 ;
+			speedScale = 1.0f + 0.5f*(deltaDesiredDist/50f);	
+			desiredVel = 10.0f +playerPhysics.CurrentSpeed*speedScale ;
 			
 		}
 		else
 		{
-			// Past the target, the gap is clamped to -10, so t2 runs from 0 down to -1 and the
-			// desired speed from 0 down to -10.
+			// Past the target, the gap is clamped to -10, so speedScale runs from 0 down to -1 and
+			// the desired speed from 0 down to -10.
 			if (deltaDesiredDist < -10f)
 			{
 				deltaDesiredDist = -10f;
 				
 			}
 			
-			t2 = deltaDesiredDist/10.0f;
-			desiredVel = 10.0f * t2;
+			speedScale = deltaDesiredDist/10.0f;
+			desiredVel = 10.0f * speedScale;
 		}
 		
 		// Moves sideways toward the player's lateral offset by at most 0.2 units per second.
@@ -360,9 +360,9 @@ public class Helicopter : MonoBehaviour
 		// shot is tried again on later steps.
 		if (muzzleListTimer[missileLauncherId] != -1 && time - muzzleListTimer[missileLauncherId] > 0.5f)
 		{
-			Missile shootData = missileLauncher[missileLauncherId].Fire();
+			Missile missile = missileLauncher[missileLauncherId].Fire();
 			
-			if(shootData != null)
+			if(missile != null)
 			{
 
 				Vector2.Lerp(futureMissileDir, dirToCar,0.9f); 
@@ -371,9 +371,9 @@ public class Helicopter : MonoBehaviour
 			
 				// The missile is dropped straight down with a small push. It is not fired along
 				// the aimed direction.
-				shootData.SetDir(Vector3.down);
-				shootData.Acc = 2.5f;
-				shootData.SetInitialVel(Vector3.down * 2.5f);
+				missile.SetDir(Vector3.down);
+				missile.Acc = 2.5f;
+				missile.SetInitialVel(Vector3.down * 2.5f);
 				
 				if (++missileLauncherId == missileLauncher.Length )
 				{

@@ -251,10 +251,6 @@ public class TrafficCar : MonoBehaviour
 		#region Graphic
 		if(died) 
 		{
-			var dieTime = currentTime - diedTimer;
-			if (dieTime > 1f)
-				dieTime = 1f;
-			
 			aiBase.targetSpeed = 0.0f;			
 			return;
 		}
