@@ -341,8 +341,8 @@ public class PoliceAI : UnityEngine.MonoBehaviour {
                         float tractionBoost = UnityEngine.Mathf.Clamp(UnityEngine.Mathf.Abs(this.kamikazeTrasv - this.trackData.Trasversal) * 4.0f, 0.0f, 1f);
                         float forwardSpeed = UnityEngine.Vector3.Dot(this.rigidbody.velocity, attackForward);
                         // If the car is already moving in the direction the throttle pushes, the
-                        // traction boost drops to 1%. Example: at tractionBoost = 1 the traction is 250
-                        // instead of 15100.
+                        // traction boost drops to 1%. Example: at tractionBoost = 1 the traction is
+                        // 250 instead of 15100.
                         if (forwardSpeed > 0.0f && this.vehPhysicsSimple.Throttle > 0.0f || forwardSpeed < 0.0f && this.vehPhysicsSimple.Throttle < 0.0f)
                             tractionBoost *= 0.01f;
                         // The base value of 100 matches the traction set at the top of the attack,
@@ -535,8 +535,8 @@ public class PoliceAI : UnityEngine.MonoBehaviour {
                 desiredGap = -10f;
             if (this.policeType == PoliceManager.PoliceType.KAMIKAZE)
                 desiredGap = -12f;
-            // desiredGap is the gap ahead of the player that the car aims to hold: 1 by default, 10 for
-            // shooters in their own mode, 12 for KAMIKAZE.
+            // desiredGap is the gap ahead of the player that the car aims to hold: 1 by default, 10
+            // for shooters in their own mode, 12 for KAMIKAZE.
             float gapBehind = this.distFromPlayer - desiredGap;
             if (gapBehind > 0.0f) {
                 if (gapBehind > 30.0f)
